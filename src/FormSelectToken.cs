@@ -15,7 +15,7 @@ using Infragistics.Win.UltraWinToolbars;
 using ZvitInterface;
 using ZvitInterface.UniCrypt;
 using ZvitClientInterface.Client;
-using ZvitData.CertDS;
+using static ZvitData.CertDS;
 
 namespace ZvitClientInterface
 {

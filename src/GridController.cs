@@ -19,6 +19,7 @@ using System.Xml;
 using Infragistics.Win;
 using Infragistics.Win.SupportDialogs.FilterUIProvider;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using Infragistics.Win.UltraWinToolbars;
 using ZvitClientInterface.Client;
 using ZvitInterface;

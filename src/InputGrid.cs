@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 
 namespace ZvitClientInterface
 {

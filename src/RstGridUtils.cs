@@ -10,6 +10,7 @@ using ZvitInterface.RTFDoc;
 using ZvitInterface.RstCommon;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using System.Resources;
 
 namespace ZvitClientInterface

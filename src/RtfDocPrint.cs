@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using DMF.Common;
-using DMF.Common.WinApi;
+using static DMF.Common.WinApi;
 using DMF.Document;
 using DMF.DocEngine;
 using Infragistics.Win.UltraWinGrid;

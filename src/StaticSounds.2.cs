@@ -11,11 +11,6 @@ namespace ZvitClientInterface
     public static partial class StaticSounds
     {
 
-        private static readonly Dictionary<SoundName, byte[]> DecodedSoundData;
-
-        private static readonly TimeSpan ThrottleInterval;
-
-        private static DateTime _lastPlayTime;
         /// <summary>
         /// Returns at once when sound is off or the sound is not cached. Otherwise the play time is
         /// recorded and playback runs on the thread pool, so the caller is not held up for the

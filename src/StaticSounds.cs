@@ -17,5 +17,19 @@ namespace ZvitClientInterface
         /// Used with ThrottleInterval to space out plays.
         /// </summary>
         private static DateTime _lastPlayTime;
+
+        // The sounds' art is missing: each name plays the same short silent WAV placeholder.
+        private const string SilentWav = "UklGRuwAAABXQVZFZm10IBAAAAABAAEAQB8AAEAfAAABAAgAZGF0YcgAAACAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgICAgA==";
+
+        static StaticSounds()
+        {
+            SoundBase64Data = new Dictionary<SoundName, string>();
+            DecodedSoundData = new Dictionary<SoundName, byte[]>();
+            foreach (SoundName name in Enum.GetValues(typeof(SoundName)))
+            {
+                SoundBase64Data[name] = SilentWav;
+                DecodedSoundData[name] = Convert.FromBase64String(SilentWav);
+            }
+        }
     }
 }

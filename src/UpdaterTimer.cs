@@ -15,7 +15,7 @@ using DMF.Config;
 using DMF.Common;
 using ZvitInterface;
 using ZvitInterface.Utl;
-using ZvitInterface.ObjHelper;
+using static ZvitInterface.ObjHelper;
 using ZvitClientInterface.Client;
 using Common.UI;
 

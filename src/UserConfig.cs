@@ -9,7 +9,7 @@ using DMF.Config;
 using DMF.Common;
 using ZvitClientInterface.Client;
 using ZvitInterface;
-using ZvitInterface.ObjHelper;
+using static ZvitInterface.ObjHelper;
 using System.Threading;
 
 namespace ZvitClientInterface

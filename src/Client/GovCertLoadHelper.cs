@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZvitData.CertDS;
+using static ZvitData.CertDS;
 using ZvitInterface;
 using ZvitInterface.Cert;
 using ZvitInterface.UniCrypt;

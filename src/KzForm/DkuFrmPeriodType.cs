@@ -16,6 +16,10 @@ namespace ZvitClientInterface.KzForm
         /// <summary>
         /// Рік
         /// </summary>
-        Year = 2
+        Year = 2,
+        /// <summary>
+        /// Місяць
+        /// </summary>
+        Month = 3
     }
 }

@@ -8,6 +8,7 @@ using DevExpress.XtraEditors;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinEditors;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 
 using Common.UI;
 using ZvitInterface;

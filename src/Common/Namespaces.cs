@@ -1,0 +1,2 @@
+// Namespaces of the program that the library's files import but take no type from.
+namespace Common.Logger { }

@@ -1,0 +1,10 @@
+namespace DMF.Config
+{
+    /// <summary>Severity of a log record.</summary>
+    public enum LogLevel
+    {
+        Trace,
+        Info,
+        Error
+    }
+}

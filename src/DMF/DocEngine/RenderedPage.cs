@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace DMF.DocEngine
+{
+    /// <summary>One laid-out page: its size and its lines of text.</summary>
+    public class RenderedPage
+    {
+        public PageSize PageSize { get; set; }
+
+        public List<string> Lines { get; } = new List<string>();
+    }
+}

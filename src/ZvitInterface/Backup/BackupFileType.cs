@@ -1,0 +1,11 @@
+namespace ZvitInterface.Backup
+{
+    /// <summary>Kinds of backup files, by extension (see BakFileExt).</summary>
+    public enum BackupFileType
+    {
+        Server,
+        Zbf,
+        Zbk,
+        FZbk
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace ZvitInterface
+{
+    /// <summary>An exported XML file does not pass its schema.</summary>
+    [Serializable]
+    public class ExportZDocXMLValidationException : Exception
+    {
+        public ExportZDocXMLValidationException(string message) : base(message)
+        {
+        }
+    }
+}

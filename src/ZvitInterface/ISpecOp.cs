@@ -1,0 +1,8 @@
+namespace ZvitInterface
+{
+    /// <summary>Special server operations.</summary>
+    public interface ISpecOp
+    {
+        void RefreshSdoUseSyncAllOrgs();
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZvitInterface
+{
+    /// <summary>Reference books (handbooks).</summary>
+    public enum SprTypes
+    {
+        HBStreet = 1
+    }
+}

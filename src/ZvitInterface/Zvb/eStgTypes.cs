@@ -1,0 +1,60 @@
+namespace ZvitInterface.Zvb
+{
+    /// <summary>
+    /// Record types of a ZVB file (TStgInitStruct.Type). Records of one group follow each other:
+    /// firm (tFirm..tFirmDop), cards (tKRT.. with their values), persons, partners, journals,
+    /// signatures and archived tables (tArcTableName then tArcTableData).
+    /// </summary>
+    public enum eStgTypes : ushort
+    {
+        tNone = 0,
+        tFirm = 1,
+        tFirm1 = 2,
+        tFirm2 = 3,
+        tFirmAdr = 4,
+        tFirmAdr2 = 5,
+        tFirmAdrTel = 6,
+        tFirmOsn = 7,
+        tFirmOsn1 = 8,
+        tFirmBnk = 9,
+        tFirmBnk1 = 10,
+        tFirmBnkMain = 11,
+        tFirmDop = 12,
+        tKRT = 20,
+        tKRT1 = 21,
+        tKRT2 = 22,
+        tKRTREPCODENUM = 23,
+        tKRTREPCODENAME = 24,
+        tKRTREPCLASSIFNAME = 25,
+        tKRTCARDNAME = 26,
+        tKRTRK = 27,
+        tKRTRK2 = 28,
+        tKRTRKVAL = 29,
+        tFlcRec = 40,
+        tPersExp = 41,
+        tPackRec0 = 50,
+        tPackRec = 51,
+        tJrnlHdr = 60,
+        tJrnlBlob1 = 61,
+        tJrnlBlob2 = 62,
+        tJrnlBlob3 = 63,
+        tJrnlData = 64,
+        tJrnlData2 = 65,
+        tJrnlOpr = 66,
+        tUKRCERTF = 70,
+        tUKRCERTH = 71,
+        tUKRCERTD = 72,
+        tHBPartnerGrp = 80,
+        tHBPartnerAdd = 81,
+        tHBPartner = 82,
+        tHBPartnerAdr = 83,
+        tHBPartnerAdrTel = 84,
+        tHBPartnerBnk = 85,
+        tHBPartnerHistory = 86,
+        tDOCSIGN = 90,
+        tCERTREQ = 91,
+        tFSPP_Src = 92,
+        tArcTableName = 100,
+        tArcTableData = 101
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DMF.Config;
+using ZvitClientInterface.Client;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZvitClientInterface.Tests
+{
+    /// <summary>
+    /// Sets the library up as the main program does (server, main window, user, firm) on one UI thread,
+    /// and runs each test's body there, so that modal dialogs and Invoke work as in the program.
+    /// </summary>
+    public static class TestEnv
+    {
+        private static Form _invoker;
+        public static Server.AppServer Server { get; private set; }
+        public static Host.MainWindow Window { get; private set; }
+
+        private static void Start()
+        {
+            if (_invoker != null)
+                return;
+            // The user's local storage (%APPDATA%) of a test run is a fresh folder.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", TempDir("appdata"));
+            var ready = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                _invoker = new Form();
+                _invoker.CreateControl();
+                var handle = _invoker.Handle;
+                Window = new Host.MainWindow();
+                ready.Set();
+                Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            ready.WaitOne();
+        }
+
+        /// <summary>A fresh server from the sample data, the main window, user 1 and firm 1.</summary>
+        public static void Reset()
+        {
+            Server = new Server.AppServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleData.xml"));
+            DMFEnvironment.CurrEnvironment = new DMFEnvironment { Provider = Server };
+            Globals.MainWindow = Window;
+            Globals.UserID = 1;
+            Globals.UserLogin = "admin";
+            Globals.LoadOrgParams(1);
+        }
+
+        /// <summary>Runs the body on the UI thread with a fresh environment; its exception fails the test.</summary>
+        public static void Run(Action body)
+        {
+            Start();
+            Exception error = null;
+            _invoker.Invoke(new Action(() =>
+            {
+                try
+                {
+                    Reset();
+                    body();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            }));
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+
+        /// <summary>When a form of type T shows (on the UI thread), answers it once with the action.</summary>
+        public static void Answer<T>(Action<T> action) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                timer.Dispose();
+                action(form);
+            };
+            timer.Start();
+        }
+
+        /// <summary>Pumps the UI thread's messages until the condition holds or the time runs out.</summary>
+        public static bool PumpUntil(Func<bool> done, int milliseconds = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        public static string TempDir(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "zvit-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}
