@@ -44,7 +44,7 @@ namespace ZvitClientInterface
             get
             {
                 LinkERP();
-                List<ERPAppExportAvl> availList = ERPHelper.GetISPROConnInfo();
+                Dictionary<Guid, string> availList = ERPHelper.GetISPROConnInfo();
                 if (availList.Count > 0)
                 {
                     return true;

@@ -139,7 +139,12 @@ namespace Host
         /// <summary>What the library asked of the window that a caller may check.</summary>
         public readonly List<string> Calls = new List<string>();
         public void RaiseLoadPatches() => Calls.Add(nameof(RaiseLoadPatches));
-        public void InitUpdatePatchForm(FormNewPatchesList _FrmPatches) => Calls.Add(nameof(InitUpdatePatchForm));
+        public void InitUpdatePatchForm(FormNewPatchesList _FrmPatches)
+        {
+            Calls.Add(nameof(InitUpdatePatchForm));
+            // The patch timer refreshes the form through its Invoke: its window is made on the window's thread.
+            OnUi(() => _FrmPatches.CreateControl());
+        }
         public void RefreshView(bool onlyCurrent) => Calls.Add(nameof(RefreshView));
         public void ResetMailMsgCtrl(bool reloadData, bool reloadOnlyExist = false, bool checkOnlyExistsNews = false) => Calls.Add(nameof(ResetMailMsgCtrl));
         public void SetStatusText(string text) => OnUi(() => _status.Text = text);
@@ -202,7 +207,10 @@ namespace Host
         public bool IsSubSysPresent(SubSystems subSys) => true;
         public void SetCurrentHelpInfo(string typeName) { }
         public bool SwitchToMivenoOnline(CreateOnExitEx createOnExitEx) => false;
-        public UserControl GetCurTab() => null;
+        /// <summary>The current tab (a caller sets it); running a subsystem's menu item makes it the current subsystem.</summary>
+        public UserControl CurrentTab { get; set; }
+        private SubSystems _curSubSystem;
+        public UserControl GetCurTab() => CurrentTab;
         public bool CloseAllExceptMainMenu() => true;
         public void CloseAllExceptMainMenuAndCurrent() { }
         public IInterop1C Interop1C => null;
@@ -212,9 +220,9 @@ namespace Host
         public void SetPercentTxt(int Percent) { }
         public bool tbZoomVisible { set { } }
         public void GotoMenuItem(SubSystems subSystem, object param) { }
-        public void RunMenuItem(SubSystems subSystem) { }
+        public void RunMenuItem(SubSystems subSystem) => _curSubSystem = subSystem;
         public void SetToolTipText(UserControl ctrl, string toolTipText) { }
-        public SubSystems CurrentSubSystem() => default(SubSystems);
+        public SubSystems CurrentSubSystem() => _curSubSystem;
         public UltraTab[] Tabs => new UltraTab[0];
         public void BringMainFormToFront() => OnUi(() => BringToFront());
         public bool IsEDRSign() => false;

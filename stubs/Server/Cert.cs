@@ -12,7 +12,7 @@ namespace Server
     {
         private void SchemaCert()
         {
-            AddSchema("CERTREQ", new[] { ("CODE", typeof(long)), ("SERIAL", typeof(string)), ("NAME", typeof(string)),
+            AddSchema("CERTREQ", new[] { ("SERIAL", typeof(string)), ("NAME", typeof(string)),
                 ("ORGEDRPOU", typeof(string)), ("DRFO", typeof(string)), ("REQTYPE", typeof(short)) });
         }
 

@@ -13,6 +13,9 @@ namespace Server
             ("MAINMAILADDR", typeof(int)), ("XCHGCERT", typeof(string)), ("DEPTPDR", typeof(string)), ("SAVEPWD", typeof(short)),
             ("SHOWCHILDINPACKS", typeof(short)), ("EDITSYNCEDPARTNER", typeof(short)) });
 
+        /// <summary>The firm's print options: signer pictures and status stamps on printed documents.</summary>
+        private void SchemaOrgPrint() => AddSchema("ORG", new[] { ("PRINTIMGSIGN", typeof(short)), ("PRINTIMGSTAMP", typeof(short)) });
+
         private System.Data.DataRow Org(long orgCode) => Row("ORG", "CODE", orgCode);
         private bool OrgFlag(long orgCode, string column) => Org(orgCode) is var r && r != null && !r.IsNull(column) && Convert.ToInt32(r[column]) != 0;
 

@@ -26,6 +26,46 @@ namespace ZvitClientInterface.Tests
 
         private static void Click(Form f, string button) => Field<Button>(f, button).PerformClick();
 
+        /// <summary>A mouse click on a button (also one that takes no focus, which PerformClick skips).</summary>
+        private static void MouseClick(Control c) =>
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+
+        private static RichTextBox Rtb(FormTextPrm f) => Field<RichTextBox>(f, "rtbText");
+
+        private static Color ColorAt(RichTextBox rtb, int index)
+        {
+            rtb.Select(index, 1);
+            return rtb.SelectionColor;
+        }
+
+        private static List<Button> Answers(FormTextPrm f) =>
+            Field<Panel>(f, "panel1").Controls.OfType<Button>().Where(b => b.Tag is int).OrderBy(b => (int)b.Tag).ToList();
+
+        private static void ClickTool(FormTextPrm f, string key)
+        {
+            var manager = Field<Infragistics.Win.UltraWinToolbars.UltraToolbarsManager>(f, "tbManager");
+            manager.GetType().GetMethod("OnToolClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(manager, new object[] { manager.Toolbars["utbManager"].NonInheritedTools[key] });
+        }
+
+        /// <summary>Answers the next file dialog (Mono's own dialog form) as a user typing a name and pressing Save.</summary>
+        private static void AnswerFileDialog(Action<FileDialog> check, string fileName)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
+                if (form == null)
+                    return;
+                timer.Dispose();
+                var dialog = (FileDialog)form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                check(dialog);
+                Field<ComboBox>(dialog, "fileNameComboBox").Text = fileName;
+                Field<Button>(dialog, "openSaveButton").PerformClick();
+            };
+            timer.Start();
+        }
+
         [Fact]
         public void CheckBoxDialog_CheckBoxesGiveTickedTexts()
         {
@@ -164,11 +204,12 @@ namespace ZvitClientInterface.Tests
                 });
                 FormTableContents.Run(table);
                 Assert.Equal(2, rows);
-                using (var f = new FormTableContents(table))
-                {
-                    f.Show();
-                    Assert.Equal("другий", Field<DataGridView>(f, "dataGridView1").Rows[1].Cells[0].Value);
-                }
+                var f2 = new FormTableContents(table);
+                f2.Show();
+                Application.DoEvents();
+                Assert.Equal("другий", Field<DataGridView>(f2, "dataGridView1").Rows[1].Cells[0].Value);
+                f2.Close();
+                Application.DoEvents();
             });
         }
 
@@ -194,16 +235,17 @@ namespace ZvitClientInterface.Tests
         {
             TestEnv.Run(() =>
             {
-                // Mono shows one balloon window at a time; a new balloon replaces the last.
-                Func<string> balloon = () => string.Join("/", Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow")
-                    .Select(f => Prop(f, "Title") + ":" + Prop(f, "Text")));
+                // Mono shows one balloon window at a time; its own Close tells the icon (as a click does).
+                Func<Form> balloon = () => Application.OpenForms.Cast<Form>().SingleOrDefault(f => f.GetType().Name == "BalloonWindow");
+                Action close = () => balloon().GetType().GetMethod("Close", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Invoke(balloon(), null);
                 MedocToastNotification.SafeShow("Заголовок", "Текст");
-                Assert.Equal("Заголовок:Текст", balloon());
+                Assert.Equal("Заголовок:Текст", Prop(balloon(), "Title") + ":" + Prop(balloon(), "Text"));
+                close();
                 var worker = new Thread(() => MedocToastNotification.SafeShow("З потоку", "Тіло"));
                 worker.Start();
                 Assert.True(TestEnv.PumpUntil(() => !worker.IsAlive));
-                Assert.Equal("З потоку:Тіло", balloon());
-                Application.OpenForms.Cast<Form>().First(f => f.GetType().Name == "BalloonWindow").Close();
+                Assert.Equal("З потоку:Тіло", Prop(balloon(), "Title") + ":" + Prop(balloon(), "Text"));
+                close();
             });
         }
 
@@ -247,7 +289,6 @@ namespace ZvitClientInterface.Tests
                 using (var form = new Form())
                 {
                     var cmb = new UltraComboEditor { Parent = form };
-                    form.Show();
                     CalendarUtils.TimeComboPopulate(cmb);
                     Assert.Equal(24, cmb.Items.Count);
                     Assert.Equal((DateTime.Now.Hour + 1) % 24, cmb.SelectedIndex);
@@ -261,35 +302,222 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
-        public void FormController_RestoresPositionSizeAndState()
+        public void FormController_RestoresPositionAndSize()
         {
             TestEnv.Run(() =>
             {
+                // (Xvfb has no window manager, so a maximized or minimized state cannot be shown here.)
                 string name = "FormCtl" + Guid.NewGuid().ToString("N");
-                using (var form = new Form { Name = name, StartPosition = FormStartPosition.Manual })
+                var first = new Form { Name = name, StartPosition = FormStartPosition.Manual };
+                new FormController(first);
+                first.Show();
+                first.Bounds = new Rectangle(40, 50, 320, 240);
+                Application.DoEvents();
+                first.Close();
+                var next = new Form { Name = name, StartPosition = FormStartPosition.Manual };
+                new FormController(next);
+                next.Show();
+                TestEnv.PumpUntil(() => false, 300);
+                Assert.Equal(new Rectangle(40, 50, 320, 240), next.Bounds);
+                Assert.False(next.ShowInTaskbar);
+                next.Close();
+                TestEnv.PumpUntil(() => false, 300);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_TextWithYearCaptionAndColouring()
+        {
+            TestEnv.Run(() =>
+            {
+                string caption = null;
+                Color accepted = Color.Empty, refused = Color.Empty;
+                TestEnv.Answer<FormTextPrm>(f =>
                 {
-                    new FormController(form);
-                    form.Show();
-                    form.Bounds = new Rectangle(40, 50, 320, 240);
-                    form.Close();
-                }
-                foreach (var fl in Directory.GetFiles(Globals.GetFormLocalPath())) Console.WriteLine(fl + " " + File.ReadAllText(fl));
-                using (var form = new Form { Name = name, StartPosition = FormStartPosition.Manual })
+                    caption = f.Text;
+                    accepted = ColorAt(Rtb(f), 12);
+                    Click(f, "bt3");
+                });
+                FormTextPrm.CallFormTextPrm(2023, "Звіт: Документ прийнято\nрядок");
+                Assert.Equal("Підсумкова відомість за 2023 рік", caption);
+                Assert.Equal(Color.Green, accepted);
+                TestEnv.Answer<FormTextPrm>(f =>
                 {
-                    new FormController(form);
-                    form.Show();
-                    Assert.Equal(new Rectangle(40, 50, 320, 240), form.Bounds);
-                    Assert.Equal(FormWindowState.Normal, form.WindowState);
-                    form.WindowState = FormWindowState.Maximized;
-                    form.Close();
-                }
-                using (var form = new Form { Name = name })
+                    refused = ColorAt(Rtb(f), 3);
+                    Click(f, "bt3");
+                });
+                FormTextPrm.CallFormTextPrm(2023, "• Документ не прийнято\n• друге", "Результат відправки");
+                Assert.Equal(Color.Red, refused);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_AnswerVariantsGiveIndex_AlsoFromWorker()
+        {
+            TestEnv.Run(() =>
+            {
+                string[] variants = { "Відправити", "Зберегти", "Скасувати" };
+                TestEnv.Answer<FormTextPrm>(f =>
                 {
-                    new FormController(form);
-                    form.Show();
-                    Assert.Equal(FormWindowState.Maximized, form.WindowState);
-                    form.Close();
+                    Assert.Equal(variants, Answers(f).Select(b => b.Text));
+                    Assert.False(Field<Button>(f, "bt3").Visible);
+                    MouseClick(Answers(f)[1]);
+                });
+                Assert.Equal(1, FormTextPrm.CallFormTextPrm(2023, "Що робити?", "Питання", "q", variants));
+                int fromWorker = -5;
+                TestEnv.Answer<FormTextPrm>(f => MouseClick(Answers(f)[2]));
+                var worker = new Thread(() => fromWorker = FormTextPrm.CallFormTextPrmSafe(2023, "Що робити?", "Питання", "q", variants));
+                worker.Start();
+                Assert.True(TestEnv.PumpUntil(() => !worker.IsAlive));
+                Assert.Equal(2, fromWorker);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_ReportTextLinesAreColoured()
+        {
+            TestEnv.Run(() =>
+            {
+                var lines = new List<ReportText>
+                {
+                    new ReportText { Type = ReportTextType.Info, Text = "прийнято" },
+                    new ReportText { Type = ReportTextType.Warning, Text = "увага" },
+                    new ReportText { Type = ReportTextType.Error, Text = "помилка" }
+                };
+                var colors = new List<Color>();
+                TestEnv.Answer<FormTextPrm>(f =>
+                {
+                    Assert.Equal("прийнято\nувага\nпомилка\n", f.ProtoText);
+                    colors.AddRange(new[] { 0, 9, 15 }.Select(i => ColorAt(Rtb(f), i)));
+                    Click(f, "bt3");
+                });
+                FormTextPrm.CallFormTextPrm(2023, lines, "Протокол", "p");
+                Assert.Equal(new[] { Color.Green, Color.DarkBlue, Color.Red }, colors);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_ShowConfigWithAnswerFuncAndLoadAfterAction()
+        {
+            TestEnv.Run(() =>
+            {
+                var asked = new List<int>();
+                var cfg = new FormTextPrm.FormTextShowConfig
+                {
+                    Caption = "Підписання",
+                    Text = "Вступ\n",
+                    TextList = new List<ReportText> { new ReportText { Type = ReportTextType.Error, Text = "не підписано" } },
+                    VariantsAnswer = new[] { "Підписати", "Пропустити" },
+                    LoadAfterAction = f => f.SetAnswersButtonEnable(0, false),
+                    // The first click is vetoed (the form stays open), the second closes it.
+                    VarAnswerFunc = (f, i) => { asked.Add(i); return asked.Count == 1 ? DialogResult.None : DialogResult.Ignore; }
+                };
+                TestEnv.Answer<FormTextPrm>(f =>
+                {
+                    Assert.False(Answers(f)[0].Enabled);
+                    Assert.Equal(Color.Red, ColorAt(Rtb(f), 7));
+                    MouseClick(Answers(f)[1]);
+                    Assert.True(f.Visible);
+                    MouseClick(Answers(f)[1]);
+                });
+                Assert.Equal(DialogResult.Ignore, FormTextPrm.CallFormTextPrm(cfg));
+                Assert.Equal(new[] { 1, 1 }, asked);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_NonModalWindowOwnedByMainWindow()
+        {
+            TestEnv.Run(() =>
+            {
+                FormTextPrm.CallFormTextPrmNoModal("Журнал обміну", "Журнал", "log");
+                FormTextPrm f = Application.OpenForms.OfType<FormTextPrm>().Single();
+                Assert.Same(TestEnv.Window, f.Owner);
+                Assert.True(f.MinimizeBox);
+                Assert.Equal("Журнал обміну", f.ProtoText);
+                Assert.True(TestEnv.Window.WaitVisible);
+                f.Close();
+                Assert.False(TestEnv.Window.WaitVisible);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_ShowFromMainThreadButtonSets()
+        {
+            TestEnv.Run(() =>
+            {
+                var cases = new[]
+                {
+                    (MessageBoxButtons.OK, "bt3", DialogResult.OK),
+                    (MessageBoxButtons.OKCancel, "bt3", DialogResult.Cancel),
+                    (MessageBoxButtons.YesNo, "bt2", DialogResult.Yes),
+                    (MessageBoxButtons.YesNoCancel, "bt2", DialogResult.No),
+                    (MessageBoxButtons.YesNoCancel, "bt1", DialogResult.Yes)
+                };
+                foreach (var (buttons, button, result) in cases)
+                {
+                    TestEnv.Answer<FormTextPrm>(f => MouseClick(Field<Button>(f, button)));
+                    Assert.Equal(result, FormTextPrm.ShowFromMainThread("Продовжити?", "Питання", "q", buttons));
                 }
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_TimerCountsDownAndClicks()
+        {
+            TestEnv.Run(() =>
+            {
+                TestEnv.Answer<FormTextPrm>(f => f.CountDown = 1);
+                Assert.Equal(DialogResult.Yes, FormTextPrm.ShowWithTimer("Продовжити?", "Питання", "q", MessageBoxButtons.YesNo));
+                Button bt2 = null;
+                TestEnv.Answer<FormTextPrm>(f => bt2 = Field<Button>(f, "bt2"));
+                DateTime start = DateTime.Now;
+                Assert.Equal(DialogResult.OK, FormTextPrm.CallTimer("Оновлення", "Увага", 2));
+                Assert.True(DateTime.Now - start > TimeSpan.FromSeconds(1.5));
+                Assert.Equal("Так_0", bt2.Text);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_SaveWritesRtf()
+        {
+            TestEnv.Run(() =>
+            {
+                string path = Path.Combine(TestEnv.TempDir("textprm"), "звіт.rtf");
+                string suggested = null;
+                TestEnv.Answer<FormTextPrm>(f =>
+                {
+                    AnswerFileDialog(d => suggested = d.FileName, path);
+                    ClickTool(f, "ubtnSave");
+                    Click(f, "bt3");
+                });
+                FormTextPrm.CallFormTextPrm(2023, "Підсумок", "Звіт", "pf2023");
+                Assert.Equal("pf2023.rtf", suggested);
+                Assert.StartsWith(@"{\rtf", File.ReadAllText(path));
+                Assert.Contains("Підсумок", new RichTextBox { Rtf = File.ReadAllText(path) }.Text);
+            });
+        }
+
+        [Fact]
+        public void FormTextPrm_ExportToWordHandsRtfToOpener()
+        {
+            TestEnv.Run(() =>
+            {
+                // The desktop's opener (xdg-open) is a script that records what it was given.
+                string bin = TestEnv.TempDir("opener"), record = Path.Combine(bin, "opened.txt");
+                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + record + "\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+                Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+                TestEnv.Answer<FormTextPrm>(f =>
+                {
+                    ClickTool(f, "ubtnExportWord");
+                    Click(f, "bt3");
+                });
+                FormTextPrm.CallFormTextPrm(2023, "Для Word", "Звіт");
+                Assert.True(TestEnv.PumpUntil(() => File.Exists(record)));
+                string opened = File.ReadAllText(record).Trim();
+                Assert.EndsWith("pfuExWord.rtf", opened);
+                Assert.Contains("Для Word", new RichTextBox { Rtf = File.ReadAllText(opened) }.Text);
             });
         }
     }

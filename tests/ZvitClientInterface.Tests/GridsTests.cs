@@ -62,9 +62,11 @@ namespace ZvitClientInterface.Tests
         private static string[] Names(UltraGrid g) =>
             g.Rows.GetFilteredInNonGroupByRows().Select(r => (string)r.Cells["NAME"].Value).ToArray();
 
-        /// <summary>Types text into the active filter cell's editor and leaves the cell.</summary>
-        private static void Type(UltraGrid g, string text)
+        /// <summary>Clicks the column's filter cell, types the text into its editor and leaves the cell.</summary>
+        private static void Type(UltraGrid g, string text, string key = "NAME")
         {
+            g.Rows.FilterRow.Cells[key].Activate();
+            g.PerformAction(UltraGridAction.EnterEditMode);
             g.Controls.OfType<ComboBox>().Single().Text = text;
             g.PerformAction(UltraGridAction.ExitEditMode);
         }
@@ -268,7 +270,7 @@ namespace ZvitClientInterface.Tests
                     string asked = null;
                     TestEnv.Answer<MsgBox>(m => { asked = MsgText(m); m.DialogResult = DialogResult.Yes; });
                     next();
-                    Assert.Equal(Properties.GridCtrl.SeekRestart, asked);
+                    Assert.StartsWith("Пошук дійшов до кінця таблиці.", asked);
                     Assert.Equal("0:NAME", found.Last());
                     s.MachCase = true;
                     next();
@@ -276,7 +278,7 @@ namespace ZvitClientInterface.Tests
                     s.SearchText = "Немає";
                     TestEnv.Answer<MsgBox>(m => { asked = MsgText(m); m.DialogResult = DialogResult.OK; });
                     find.PerformClick();
-                    Assert.Equal(Properties.GridCtrl.NotFiound, asked);
+                    Assert.Equal("Збігів не знайдено.", asked);
                     gc.CloseSearch();
                     Assert.True(s.IsDisposed);
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -93,6 +94,163 @@ namespace ZvitClientInterface.Tests
                         click.Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, form.ClientSize.Width - 10, 10, 0) });
                     });
                     Assert.Equal(DialogResult.Cancel, f.ShowDialog());
+                }
+            });
+        }
+            /// <summary>Answers the next banner: its browser must show the page; then the link is followed.</summary>
+        private static void FollowLink(string page, string link, Action shown)
+        {
+            TestEnv.Answer<FormWebBanner>(f =>
+            {
+                var web = Field<WebView2>(f, "webBrowser");
+                Assert.Equal(new Uri(page), web.Source);
+                shown();
+                web.CoreWebView2.Navigate(link);
+            });
+        }
+
+        [Fact]
+        public void FormWebBanner_ShowsThePage_AndItsLinksGiveTheirResults()
+        {
+            TestEnv.Run(() =>
+            {
+                string page = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help", "banner10p.html");
+                var links = Regex.Matches(File.ReadAllText(page), "href=\"(medoc://[^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value);
+                Assert.Equal(new[] { "medoc://close", "medoc://gen", "medoc://nextime" }, links);
+                int shown = 0;
+                FollowLink(page, "medoc://gen", () => shown++);
+                FormWebBanner.RunBanner10p();
+                Assert.Equal(1, shown);
+                FollowLink(page, "medoc://nextime", () => shown++);
+                Assert.Equal(DialogResult.Retry, FormWebBanner.Run(page, 510, 330));
+                FollowLink(page, "medoc://close", () => shown++);
+                Assert.Equal(DialogResult.Retry, FormWebBanner.Run(page));
+                FollowLink(page, "medoc://gen", () => shown++);
+                Assert.Equal(DialogResult.OK, FormWebBanner.Run(page));
+                Assert.Equal(DialogResult.Abort, FormWebBanner.Run("nosuchpage.html"));
+            });
+        }
+            /// <summary>The text of a PDF (poppler's pdftotext) and its page boxes in points.</summary>
+        private static string PdfText(string file)
+        {
+            var psi = new ProcessStartInfo("pdftotext", "-layout \"" + file + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var p = Process.Start(psi))
+                return p.StandardOutput.ReadToEnd();
+        }
+
+        private static string[] PdfPageSizes(string file)
+        {
+            var psi = new ProcessStartInfo("pdfinfo", "-f 1 -l 999 \"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var p = Process.Start(psi))
+                return Regex.Matches(p.StandardOutput.ReadToEnd(), @"Page +\d+ size: +([\d.]+) x ([\d.]+)").Cast<Match>()
+                    .Select(m => Math.Round(double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)) + "x" + Math.Round(double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture))).ToArray();
+        }
+
+        [Fact]
+        public void WebView2PdfConverter_GivesA4LandscapePdfOfTheHtml()
+        {
+            var converter = new WebView2PdfConverter();
+            string dir = TestEnv.TempDir("html2pdf");
+            byte[] fromBytes = converter.ConvertHtmlToPdfAsync(Encoding.UTF8.GetBytes("<html><body><h1>Звіт за квартал</h1></body></html>")).Result;
+            byte[] fromText = converter.ConvertHtmlToPdfAsync("<html><body><p>Податкова декларація</p></body></html>").Result;
+            File.WriteAllBytes(Path.Combine(dir, "a.pdf"), fromBytes);
+            File.WriteAllBytes(Path.Combine(dir, "b.pdf"), fromText);
+            Assert.Contains("Звіт за квартал", PdfText(Path.Combine(dir, "a.pdf")));
+            Assert.Contains("Податкова декларація", PdfText(Path.Combine(dir, "b.pdf")));
+            Assert.Equal(new[] { "842x595" }, PdfPageSizes(Path.Combine(dir, "b.pdf")));
+        }
+            [Fact]
+        public void PrintDlgEx_ChoiceLandsInRangesPagesKindAndSettings_CancelGivesNothing()
+        {
+            TestEnv.Run(() =>
+            {
+                var doc = new PrintDocument();
+                doc.PrinterSettings.MaximumPage = 10;
+                var dlg = new PrintDlgEx(doc, Client.Globals.MainWindow.Win32Window.Handle) { AllowCurrentPage = false, AllowSomePages = true };
+                TestEnv.Answer<miveno.Printing.ZPrintDlgForm>(f =>
+                {
+                    Assert.False(f.CurrentPage.Enabled);
+                    Assert.Equal("PDF", f.Printer.SelectedItem);
+                    f.Collate.Checked = true;
+                    f.Pages.Text = "7, 2-4";
+                    f.PagesKind.SelectedIndex = (int)PrintingPages.Odd;
+                    f.BtnPrint.PerformClick();
+                });
+                Assert.True(dlg.ShowDialog());
+                Assert.Equal(new[] { R(7, 7), R(2, 4) }, dlg.PageRanges);
+                Assert.Equal(PrintingPages.Odd, dlg.PrintingPagesKind);
+                Assert.Equal(7, doc.PrinterSettings.FromPage);
+                Assert.Equal(7, doc.PrinterSettings.ToPage);
+                Assert.True(doc.PrinterSettings.Collate);
+                TestEnv.Answer<miveno.Printing.ZPrintDlgForm>(f => f.BtnCancel.PerformClick());
+                Assert.False(dlg.ShowDialog());
+                Assert.Null(dlg.PageRanges);
+            });
+        }
+            /// <summary>
+        /// Runs the print and returns the PDF the CUPS PDF printer left for it (cups-pdf.conf: Out ${HOME}/PDF).
+        /// </summary>
+        private static string PrintedPdf(Action print)
+        {
+            string dir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+            Directory.CreateDirectory(dir);
+            var before = Directory.GetFiles(dir);
+            print();
+            string pdf = null;
+            Assert.True(TestEnv.PumpUntil(() => (pdf = Directory.GetFiles(dir, "*.pdf").Except(before).FirstOrDefault()) != null
+                && PdfPageSizes(pdf).Length > 0, 60000), "no PDF from the printer");
+            return pdf;
+        }
+
+        /// <summary>Each page of the PDF as a tiny grey picture, to tell pages apart.</summary>
+        private static string[] PdfPages(string pdf)
+        {
+            string dir = TestEnv.TempDir("pages");
+            Process.Start(new ProcessStartInfo("pdftoppm", "-r 10 -gray \"" + pdf + "\" \"" + Path.Combine(dir, "p") + "\"") { UseShellExecute = false }).WaitForExit();
+            return Directory.GetFiles(dir).OrderBy(f => f).Select(f => Convert.ToBase64String(File.ReadAllBytes(f))).ToArray();
+        }
+
+        /// <summary>An open document whose template lays out into three pages, each line numbered.</summary>
+        private static ZDocumentImplData ThreePageDocument()
+        {
+            var doc = new DMF.Document.RTFDocument();
+            var rtf = new StringBuilder(@"{\rtf1\ansi\deff0{\fonttbl{\f0 Times New Roman;}}\f0 #DOCNAME#\par ");
+            for (int i = 1; i < 180; i++)
+                rtf.Append(string.Concat(("Рядок " + i + (i % 60 == 0 ? ": #EDRPOU#" : "")).Select(c => c < 128 ? c.ToString() : @"\u" + (int)c + "?")) + @"\par ");
+            doc.RTFReport.RTFShema = rtf.Append("}").ToString();
+            doc.Values["EDRPOU"] = "12345678";
+            return new ZDocumentImplData(7001, "Декларація", null, doc);
+        }
+
+        [Fact]
+        public void DogPrint_DocumentPagesReachThePrinter_BatchReusesTheLastSettings()
+        {
+            TestEnv.Run(() =>
+            {
+                DogPrint._PrinterSettings = null;
+                TestEnv.Answer<miveno.Printing.ZPrintDlgForm>(f => f.BtnPrint.PerformClick());
+                string pdf = PrintedPdf(() => new DogPrint(ThreePageDocument(), 0, true).Print());
+                var pages = PdfPages(pdf);
+                Assert.Equal(3, pages.Length);
+                Assert.Equal(3, pages.Distinct().Count());
+
+                DogPrint._PrinterSettings.Copies = 2;
+                DogPrint._PrinterSettings.Collate = true;
+                DogPrint._PrinterSettings.PrintRange = PrintRange.SomePages;
+                DogPrint._Ranges = new[] { R(3, 2) };
+                DogPrint._GroupPrint = true;
+                try
+                {
+                    var batch = PdfPages(PrintedPdf(() => new DogPrint(ThreePageDocument(), 3).Print()));
+                    Assert.Equal(new[] { pages[1], pages[2], pages[1], pages[2] }, batch);
+                    DogPrint._PrinterSettings.Collate = false;
+                    batch = PdfPages(PrintedPdf(() => new DogPrint(ThreePageDocument(), 3).Print()));
+                    Assert.Equal(new[] { pages[1], pages[1], pages[2], pages[2] }, batch);
+                }
+                finally
+                {
+                    DogPrint._GroupPrint = false;
+                    DogPrint._PrinterSettings = null;
                 }
             });
         }

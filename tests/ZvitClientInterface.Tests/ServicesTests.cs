@@ -130,7 +130,7 @@ namespace ZvitClientInterface.Tests
                 UpdaterTimer.InitCheckRuntimeTimer();
                 bool done = TestEnv.PumpUntil(() => TestEnv.Window.Calls.Contains("RefreshView"), 20000);
                 UpdaterTimer.StopCheckForNewPatches();
-                Assert.True(done);
+                Assert.True(done, string.Join(",", TestEnv.Window.Calls) + " stat=" + TestEnv.Server.Rows("OSDAYSTAT").Count() + " open=" + string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.Name + f.Visible)));
                 Assert.Equal(new[] { "InitUpdatePatchForm", "RaiseLoadPatches", "RefreshView" }, TestEnv.Window.Calls);
                 Assert.NotNull(TestEnv.Window.GetButtonToolByName("update_patch").SharedProps.AppearancesSmall.Appearance.Image);
                 Assert.Equal("12345678", Assert.Single(TestEnv.Server.Rows("OSDAYSTAT"))["EDRPOU"]);

@@ -128,7 +128,7 @@ namespace ZvitClientInterface.Tests
                         var tree = Field<UltraTree>(d, "twKeys");
                         var ok = Field<Button>(d, "btnOk");
                         TestEnv.PumpUntil(() => tree.Nodes.Count > 0);
-                        Assert.Equal(new[] { "Поточна організація", "Інші організації", "Невідомі ключіX" }, tree.Nodes.Select(n => n.Text));
+                        Assert.Equal(new[] { "Поточна організація", "Інші організації", "Невідомі ключі" }, tree.Nodes.Select(n => n.Text));
                         Assert.Equal("Заявка: 87654321 Іваненко Іван (-) ", tree.Nodes.ElementAt(1).Nodes.Single().Text);
                         Assert.True(ok.Enabled);
                         tree.ActiveNode = tree.Nodes.ElementAt(1).Nodes.Single();

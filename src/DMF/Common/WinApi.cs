@@ -11,7 +11,7 @@ namespace DMF.Common
     /// Windows API helpers. What .NET can do itself (free disk space, DPI, focus, process bitness) is
     /// done through .NET; window enumeration, messages, global memory and module loading stay P/Invoke.
     /// </summary>
-    public static class WinApi
+    public static partial class WinApi
     {
         public const int WM_COPYDATA = 0x004A;
 
@@ -102,8 +102,8 @@ namespace DMF.Common
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         public static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
 
-        [DllImport("user32.dll")]
-        public static extern int SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+        [DllImport("user32.dll", EntryPoint = "SendMessage")]
+        private static extern int NativeSendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
         [DllImport("kernel32.dll")]
         public static extern IntPtr GlobalLock(IntPtr hMem);

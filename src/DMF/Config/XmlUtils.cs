@@ -21,9 +21,13 @@ namespace DMF.Config
             }
         }
 
+        /// <summary>Loads the file by its path (not as a URI, so a backslash in a folder name stays part of it).</summary>
         public static void Load(XmlDocument doc, string path)
         {
-            doc.Load(path);
+            using (FileStream fs = File.OpenRead(path))
+            {
+                doc.Load(fs);
+            }
         }
 
         public static void LoadXml(XmlDocument doc, string xml)

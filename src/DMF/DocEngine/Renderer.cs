@@ -1,3 +1,4 @@
+// Stands in for the document engine (the renderer that lays a document template out into pages): a plain layout of the template text with its values.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -19,7 +20,7 @@ namespace DMF.DocEngine
         private const float PaperHeightInch = 297 / 25.4f;
         private const float MarginInch = 20 / 25.4f;
 
-        private readonly Font _Font = new Font("Times New Roman", 10f);
+        private Font _Font;
         private FormattedValuesProviderBase _Provider;
         private string _Text;
         private int _Dpi;
@@ -39,6 +40,9 @@ namespace DMF.DocEngine
         {
             _Provider = provider;
             _Dpi = dpi;
+            // A 10 pt font sized in pixels at the render DPI, so that measuring and drawing agree on
+            // any Graphics (Mono measures point-sized fonts at the screen's DPI).
+            _Font = new Font("Times New Roman", 10f * dpi / 72f, GraphicsUnit.Pixel);
             using (RichTextBox rtb = new RichTextBox())
             {
                 rtb.Rtf = template.ReadToEnd();
@@ -66,6 +70,7 @@ namespace DMF.DocEngine
                 bmp.SetResolution(_Dpi, _Dpi);
                 using (Graphics g = Graphics.FromImage(bmp))
                 {
+                    g.PageUnit = GraphicsUnit.Pixel;
                     linesPerPage = Math.Max(1, (int)((size.PaperHeight - 2 * size.MarginTop) / _Font.GetHeight(g)));
                     foreach (string paragraph in _Text.Replace("\r", string.Empty).Split('\n'))
                         WrapLine(g, paragraph, width, lines);
@@ -96,6 +101,7 @@ namespace DMF.DocEngine
                 bmp.SetResolution(_Dpi, _Dpi);
                 using (Graphics g = Graphics.FromImage(bmp))
                 {
+                    g.PageUnit = GraphicsUnit.Pixel;
                     g.Clear(Color.White);
                     float y = size.MarginTop;
                     float lineHeight = _Font.GetHeight(g);
@@ -141,7 +147,7 @@ namespace DMF.DocEngine
         {
             foreach (Bitmap bmp in RenderedBitmaps)
                 bmp.Dispose();
-            _Font.Dispose();
+            _Font?.Dispose();
         }
     }
 }

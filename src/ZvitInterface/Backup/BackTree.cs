@@ -36,7 +36,8 @@ namespace ZvitInterface.Backup
     <table name='ADDRBOOK' key='CODE' gen='GEN_ADDRBOOK_ID'><ref table='ORG' field='CODE' src='IDORG'/></table>
     <table name='LOGSEVENT' key='CODE' gen='GEN_LOGSEVENT_ID' portion='1'><ref table='ORG' field='CODE' src='IDORG'/></table>
     <table name='GOVQRY' key='CODE' gen='GEN_GOVQRY_ID'><ref table='ORG' field='CODE' src='IDORG'/></table>
-    <table name='CARD' key='CODE' gen='G_CARDCODEGEN0'><ref table='ORG' field='CODE' src='IDORG'/>
+    <table name='CARD' key='CODE' gen='G_CARDCODEGEN0'><ref table='ORG' field='CODE' src='ORGCODE'/>
+      <table name='CARDVALUE'><ref table='CARD' field='CODE' src='CARDCODE'/></table>
       <table name='CARDJOURNALOPER' key='CODE' gen='GEN_CARDJOURNALOPER_ID'><ref table='CARD' field='CODE' src='CARDCODE'/></table>
       <table name='DOCSIGN' key='CODE' gen='GEN_DOCSIGN_ID'><ref table='CARD' field='CODE' src='CARDCODE'/></table>
       <table name='FJ1201501_TAB1' key='CODE' gen='GEN_FJ1201501_TAB1_ID'><ref table='CARD' field='CODE' src='CARDCODE'/></table>

@@ -1,3 +1,4 @@
+// Stands in for the document engine (the renderer that lays a document template out into pages): a plain layout of the template text with its values.
 using DMF.Document;
 using ZvitInterface;
 

@@ -67,7 +67,7 @@ namespace ZvitShared.Mechanics
             IManageUsersData usersData = DMFEnvironment.GetObject<IManageUsersData>();
             foreach (SubSystems one in Enum.GetValues(typeof(SubSystems)))
             {
-                if (one != SubSystems.None && (ss & one) == one && usersData.IsInRole(user, one + setting))
+                if (one != SubSystems.None && (ss & one) == one && usersData.IsInRole(user, Enum.GetName(typeof(SubSystems), one) + setting))
                     return true;
             }
             return false;
