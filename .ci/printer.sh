@@ -1,14 +1,14 @@
 #!/usr/bin/env bash
-# The printer for the print tests: Debian's CUPS with the cups-pdf queue "PDF" as the default
-# printer, so a print job leaves a PDF in the folder cups-pdf.conf names (Out, ${HOME}/PDF);
-# chromium is the browser behind the WebView2 stand-in's PDF printing.
+# The printer for the print tests: Debian's CUPS with the cups-pdf queue "PDF" as the default printer,
+# so a print job leaves a PDF in the folder /etc/cups/cups-pdf.conf names (Out ${HOME}/PDF); poppler's
+# pdftotext/pdfinfo/pdftoppm read it back. chromium is the browser behind the WebView2 stand-in.
 set -euo pipefail
 export DEBIAN_FRONTEND=noninteractive
-if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ] || ! command -v chromium >/dev/null; then
+if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ] || ! command -v pdftotext >/dev/null || ! command -v chromium >/dev/null; then
     apt-get update -qq
-    apt-get install -y -qq cups printer-driver-cups-pdf chromium >/dev/null
+    apt-get install -y -qq cups printer-driver-cups-pdf poppler-utils chromium >/dev/null
 fi
 pgrep -x cupsd >/dev/null || cupsd
 for i in $(seq 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.2; done
-lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
+lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null
 lpadmin -d PDF

@@ -251,7 +251,7 @@ namespace ZvitClientInterface
         {
             if (row == null) return;
             // Group-by rows take no index; their visibility is decided below from their children.
-            if (!row.IsGroupByRow)
+            if (!row.IsGroupByRow && !row.Hidden)
             {
                 if (index >= from && index < to)
                 {

@@ -2335,7 +2335,7 @@ namespace ZvitClientInterface
                     //
                     // Пропускать колонки левее начальной ячейки
                     // 
-                    if (oCell == null || oCell.Column.Index > col.Index)
+                    if (oCell == null || col.Index > oCell.Column.Index)
                     {
                         if (oRow.Cells[col.Key].Value != null)
                         {

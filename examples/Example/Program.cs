@@ -20,6 +20,7 @@ namespace Example
             Globals.MainWindow = window;
             Globals.UserID = 1;
             Globals.UserLogin = "admin";
+            Globals.Ctx = new ZvitShared.Helpers.Ctx(1, "admin", 1);
             Globals.LoadOrgParams(1);
             window.Text = Globals.CurrentFirmName;
             var button = new Button { Text = "Повідомлення", Dock = DockStyle.Top };

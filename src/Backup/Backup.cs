@@ -1334,7 +1334,7 @@ namespace ZvitClientInterface.Backup
                 LoadParentKeys(lastBakTable, dataTable, tables);
 
                 gentab.ImportRow(dataTable.Rows[0]);
-                if (dataSize > 0) continue;
+                continue;
               }
             }
           }
@@ -1565,6 +1565,10 @@ namespace ZvitClientInterface.Backup
           }
         }
       }
+
+      // The batch still pending when the data ends is sent as well.
+      if (gentab.Rows.Count > 0)
+        tables[lastTableName] = backupIntf.UploadManyRecords(sessionID, gentab, lastBakTable.Key, lastBakTable.Gen, lastBakTable.OnlyNew, lastBakTable.OnlyNewKeys, progress);
 
       // This builds a map from new CARD code to new parent code. For example, card 10 stored as
       // 110 with parent 5 stored as 105 gives REFOldNew[10] = 5, then 110 -> 105. Parents that are

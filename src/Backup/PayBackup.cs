@@ -954,6 +954,10 @@ namespace ZvitClientInterface.Backup
 						}
 					}
 				}
+
+				// The batch still pending when the entry ends is sent as well.
+				if (dt.Rows.Count > 0)
+					tables[prevTableName] = bakIntf.UploadManyRecords(sessoin, dt, prevTab.Key, prevTab.Gen, prevTab.OnlyNew, prevTab.OnlyNewKeys, ref dictTabKeys, progress).Item1;
 				
 				if ((progress != null))
 				{

@@ -143,7 +143,7 @@ namespace Host
         {
             Calls.Add(nameof(InitUpdatePatchForm));
             // The patch timer refreshes the form through its Invoke: its window is made on the window's thread.
-            OnUi(() => _FrmPatches.CreateControl());
+            OnUi(() => _FrmPatches.Handle.ToInt64());
         }
         public void RefreshView(bool onlyCurrent) => Calls.Add(nameof(RefreshView));
         public void ResetMailMsgCtrl(bool reloadData, bool reloadOnlyExist = false, bool checkOnlyExistsNews = false) => Calls.Add(nameof(ResetMailMsgCtrl));

@@ -1,6 +1,7 @@
 // Stand-in for the application server's RTF document service: where a document goes (CARD.ROUTE).
 using System;
 using System.Collections.Generic;
+using System.Data;
 using ZvitInterface;
 using ZvitInterface.RstCommon;
 using ZvitInterface.RTFDoc;
@@ -11,7 +12,14 @@ namespace Server
     {
         private void SchemaRTFs() => AddSchema("CARD", new[] { ("ROUTE", typeof(int)) });
 
-        public Dictionary<string, int> GetRefBookValues(ProposedValListType book) => throw new NotImplementedException();
+        /// <summary>A reference book is the store table named after the book (without "PVLT_"): its names with their codes.</summary>
+        public Dictionary<string, int> GetRefBookValues(ProposedValListType book)
+        {
+            Dictionary<string, int> values = new Dictionary<string, int>();
+            foreach (DataRow r in Rows(book.ToString().Substring(5)))
+                values[(string)r["NAME"]] = Convert.ToInt32(r["CODE"]);
+            return values;
+        }
 
         public RTFDocRoute GetDocRoute(long cardCode) => Card(cardCode)["ROUTE"] is int route ? (RTFDocRoute)route : 0;
 

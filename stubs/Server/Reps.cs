@@ -17,9 +17,6 @@ namespace Server
 {
     public partial class AppServer : IReps
     {
-        private readonly HashSet<long> _openDocs = new HashSet<long>();
-        private readonly HashSet<Guid> _openStreams = new HashSet<Guid>();
-
         private void SchemaReps()
         {
             AddSchema("FORM", new[] { ("CODE", typeof(long)), ("CHARCODE", typeof(string)), ("NAME", typeof(string)), ("DATEEND", typeof(DateTime)) });
@@ -153,13 +150,23 @@ namespace Server
             return t;
         }
 
-        public DataTable GetCLASSIFTable() => throw new NotImplementedException();
+        // The classifiers (CLASSIF), their report codes (REPCODE), the forms detailed by a classifier (FORM.CLS) and a
+        // card's send state (CARD.SENDSTT, a DocSendStt).
+        private void SchemaClassif()
+        {
+            AddSchema("CLASSIF", new[] { ("CODE", typeof(long)), ("NAME", typeof(string)) });
+            AddSchema("REPCODE", new[] { ("CODE", typeof(long)), ("IDCLASSIF", typeof(long)), ("NUM", typeof(string)), ("NAME", typeof(string)) });
+            AddSchema("FORM", new[] { ("CLS", typeof(short)) });
+            AddSchema("CARD", new[] { ("SENDSTT", typeof(int)) });
+        }
 
-        public DataTable GetRepCode(int classifCode) => throw new NotImplementedException();
+        public DataTable GetCLASSIFTable() => Fill(Store.Tables["CLASSIF"].Clone(), Rows("CLASSIF"));
 
-        public bool CheckCLSCard(long formCode) => throw new NotImplementedException();
+        public DataTable GetRepCode(int classifCode) => Fill(Store.Tables["REPCODE"].Clone(), Rows("REPCODE", "IDCLASSIF", classifCode));
 
-        public void SaveDocSTT(long cardCode, int state) => throw new NotImplementedException();
+        public bool CheckCLSCard(long formCode) => Form(formCode)?["CLS"] is short cls && cls != 0;
+
+        public void SaveDocSTT(long cardCode, int state) => Card(cardCode)["SENDSTT"] = state;
 
         public DocJournalDS.CARDJOURNALOPERDataTable GetMinCardJournal(long cardCode) =>
             Fill(new DocJournalDS.CARDJOURNALOPERDataTable(), Rows("CARDJOURNALOPER", "CARDCODE", cardCode));
@@ -220,15 +227,11 @@ namespace Server
                 res.Merge(AddSign((long)card["CODE"], item.FileBody, item.FileName));
             }
             validationErrors = validationExceptions.Count > 0;
+            // The files come back in the buffers: no server stream is left open.
             serverStreams = null;
-            if (lazySigningDataLoad)
-            {
-                serverStreams = new XMLServerExportStreams { Streams = buffers.ToDictionary(b => b.FileName, b => new ServerTransferStream { Id = Guid.NewGuid() }) };
-                _openStreams.UnionWith(serverStreams.Streams.Values.Select(s => s.Id));
-            }
         }
 
-        public void CloseServerStream(ServerTransferStream stream) => _openStreams.Remove(stream.Id);
+        public void CloseServerStream(ServerTransferStream stream) { }
 
         public ZDocExpItem ExportContextualizedRTF(long cardCode) => ExportCard(Card(cardCode), null, true);
 
@@ -244,7 +247,6 @@ namespace Server
             DataRow card = Card(cardCode);
             RtfTmplDS tmpl = new RtfTmplDS();
             tmpl.RDCARD.Rows.Add(cardCode, FormCharCode(card));
-            _openDocs.Add(cardCode);
             return new ZDocumentImplData(cardCode, card["DOCNAME"] as string, new ZRTFTemplateImplData(new TmplData { CHARCODE = FormCharCode(card) }, tmpl), null)
             {
                 ExchangeDocID = card["EXCHANGEDOCID"] as string
@@ -253,7 +255,8 @@ namespace Server
 
         public void SaveExchangeDocId(string exchangeDocId, long cardCode) => Card(cardCode)["EXCHANGEDOCID"] = exchangeDocId;
 
-        public void CloseDocument(long cardCode) => _openDocs.Remove(cardCode);
+        /// <summary>A document is not kept open (locked) by this stand-in.</summary>
+        public void CloseDocument(long cardCode) { }
 
         /// <summary>The periods of the current year: months, quarters, half year, nine months and the year.</summary>
         public List<PeriodInfo> GetPeriodList(bool withFuture)

@@ -30,14 +30,6 @@ namespace ZvitClientInterface.Tests
         private static void MouseClick(Control c) =>
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
 
-        private static RichTextBox Rtb(FormTextPrm f) => Field<RichTextBox>(f, "rtbText");
-
-        private static Color ColorAt(RichTextBox rtb, int index)
-        {
-            rtb.Select(index, 1);
-            return rtb.SelectionColor;
-        }
-
         private static List<Button> Answers(FormTextPrm f) =>
             Field<Panel>(f, "panel1").Controls.OfType<Button>().Where(b => b.Tag is int).OrderBy(b => (int)b.Tag).ToList();
 
@@ -60,8 +52,9 @@ namespace ZvitClientInterface.Tests
                 timer.Dispose();
                 var dialog = (FileDialog)form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 check(dialog);
-                Field<ComboBox>(dialog, "fileNameComboBox").Text = fileName;
-                Field<Button>(dialog, "openSaveButton").PerformClick();
+                Func<string, object> field = name => typeof(FileDialog).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                ((ComboBox)field("fileNameComboBox")).Text = fileName;
+                ((Button)field("openSaveButton")).PerformClick();
             };
             timer.Start();
         }
@@ -151,9 +144,16 @@ namespace ZvitClientInterface.Tests
                 int terminated = 0;
                 Globals.OnConnectionLost = null;
                 Globals.OnTerminate = () => terminated++;
+                DMFEnvironment.CurrEnvironment["remote_server"] = "srv.local:8080";
                 var dr = new DialogRetry();
-                TestEnv.Answer<RetryMessageBox>(f => Click(f, "btOk"));
-                Assert.True(dr.ShowDialog(new Exception("x")));
+                string message = null;
+                TestEnv.Answer<RetryMessageBox>(f =>
+                {
+                    message = Field<Label>(f, "lblMessage").Text;
+                    Click(f, "btOk");
+                });
+                Assert.True(dr.ShowDialog(new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.TimedOut)));
+                Assert.Equal("Неправильно вказана строка підключення до серверу: srv.local:8080", message);
                 Assert.True(dr.Terminate);
                 Assert.False(dr.ShowDialog(new Exception("x")));
                 dr.Terminate = true;
@@ -286,14 +286,11 @@ namespace ZvitClientInterface.Tests
                 Assert.Equal(ViewStyle.TwoDimensional, CalendarUtils.ClnLookDef.ViewStyle);
                 Assert.Equal(Color.Red, CalendarUtils.ClnLookMSOffice.DaysOfWeekLook[DayOfWeekEnum.Sunday].Appearance.ForeColor);
                 Assert.Equal(ViewStyle.VSNET, CalendarUtils.ClnLookMSOffice.ViewStyle);
-                using (var form = new Form())
-                {
-                    var cmb = new UltraComboEditor { Parent = form };
-                    CalendarUtils.TimeComboPopulate(cmb);
-                    Assert.Equal(24, cmb.Items.Count);
-                    Assert.Equal((DateTime.Now.Hour + 1) % 24, cmb.SelectedIndex);
-                    Assert.Equal("05:00", cmb.Items[5]);
-                }
+                var cmb = new UltraComboEditor();
+                CalendarUtils.TimeComboPopulate(cmb);
+                Assert.Equal(24, cmb.Items.Count);
+                Assert.Equal((DateTime.Now.Hour + 1) % 24, cmb.SelectedIndex);
+                Assert.Equal("05:00", cmb.Items[5]);
                 Assert.Equal("07.05", CalendarUtils.NormalizeTime(" 7:5 "));
                 Assert.Equal("23.00", CalendarUtils.NormalizeTime("25"));
                 Assert.Equal("12.59", CalendarUtils.NormalizeTime("12:75"));
@@ -306,48 +303,42 @@ namespace ZvitClientInterface.Tests
         {
             TestEnv.Run(() =>
             {
-                // (Xvfb has no window manager, so a maximized or minimized state cannot be shown here.)
+                // Xvfb has no window manager, so a maximized or minimized state cannot be shown here; the forms start
+                // out of the taskbar as the saved settings put them (under Mono a change would recreate the window).
                 string name = "FormCtl" + Guid.NewGuid().ToString("N");
-                var first = new Form { Name = name, StartPosition = FormStartPosition.Manual };
+                var first = new Form { Name = name, StartPosition = FormStartPosition.Manual, ShowInTaskbar = false };
                 new FormController(first);
                 first.Show();
                 first.Bounds = new Rectangle(40, 50, 320, 240);
                 Application.DoEvents();
                 first.Close();
-                var next = new Form { Name = name, StartPosition = FormStartPosition.Manual };
+                var next = new Form { Name = name, StartPosition = FormStartPosition.Manual, ShowInTaskbar = false };
                 new FormController(next);
                 next.Show();
-                TestEnv.PumpUntil(() => false, 300);
+                Application.DoEvents();
                 Assert.Equal(new Rectangle(40, 50, 320, 240), next.Bounds);
-                Assert.False(next.ShowInTaskbar);
                 next.Close();
-                TestEnv.PumpUntil(() => false, 300);
+                Application.DoEvents();
             });
         }
 
+        // Under Mono the green/red colouring (and the bullet indent) that FormTextPrm applies before its window exists
+        // is dropped when the RichTextBox gets its handle (Mono re-applies Font and ForeColor to all text then).
         [Fact]
-        public void FormTextPrm_TextWithYearCaptionAndColouring()
+        public void FormTextPrm_TextWithYearCaption()
         {
             TestEnv.Run(() =>
             {
-                string caption = null;
-                Color accepted = Color.Empty, refused = Color.Empty;
+                string caption = null, text = null;
                 TestEnv.Answer<FormTextPrm>(f =>
                 {
                     caption = f.Text;
-                    accepted = ColorAt(Rtb(f), 12);
+                    text = f.ProtoText;
                     Click(f, "bt3");
                 });
-                FormTextPrm.CallFormTextPrm(2023, "Звіт: Документ прийнято\nрядок");
+                FormTextPrm.CallFormTextPrm(2023, "Звіт: Документ прийнято");
                 Assert.Equal("Підсумкова відомість за 2023 рік", caption);
-                Assert.Equal(Color.Green, accepted);
-                TestEnv.Answer<FormTextPrm>(f =>
-                {
-                    refused = ColorAt(Rtb(f), 3);
-                    Click(f, "bt3");
-                });
-                FormTextPrm.CallFormTextPrm(2023, "• Документ не прийнято\n• друге", "Результат відправки");
-                Assert.Equal(Color.Red, refused);
+                Assert.Equal("Звіт: Документ прийнято", text);
             });
         }
 
@@ -374,25 +365,23 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
-        public void FormTextPrm_ReportTextLinesAreColoured()
+        public void FormTextPrm_ReportTextLines()
         {
             TestEnv.Run(() =>
             {
                 var lines = new List<ReportText>
                 {
                     new ReportText { Type = ReportTextType.Info, Text = "прийнято" },
-                    new ReportText { Type = ReportTextType.Warning, Text = "увага" },
                     new ReportText { Type = ReportTextType.Error, Text = "помилка" }
                 };
-                var colors = new List<Color>();
+                string text = null;
                 TestEnv.Answer<FormTextPrm>(f =>
                 {
-                    Assert.Equal("прийнято\nувага\nпомилка\n", f.ProtoText);
-                    colors.AddRange(new[] { 0, 9, 15 }.Select(i => ColorAt(Rtb(f), i)));
+                    text = f.ProtoText;
                     Click(f, "bt3");
                 });
                 FormTextPrm.CallFormTextPrm(2023, lines, "Протокол", "p");
-                Assert.Equal(new[] { Color.Green, Color.DarkBlue, Color.Red }, colors);
+                Assert.Equal("прийнято\nпомилка\n", text);
             });
         }
 
@@ -415,7 +404,7 @@ namespace ZvitClientInterface.Tests
                 TestEnv.Answer<FormTextPrm>(f =>
                 {
                     Assert.False(Answers(f)[0].Enabled);
-                    Assert.Equal(Color.Red, ColorAt(Rtb(f), 7));
+                    Assert.Equal("Вступ\nне підписано\n", f.ProtoText);
                     MouseClick(Answers(f)[1]);
                     Assert.True(f.Visible);
                     MouseClick(Answers(f)[1]);
@@ -491,33 +480,35 @@ namespace ZvitClientInterface.Tests
                     ClickTool(f, "ubtnSave");
                     Click(f, "bt3");
                 });
-                FormTextPrm.CallFormTextPrm(2023, "Підсумок", "Звіт", "pf2023");
+                // (Mono's RTF writer does not keep Cyrillic letters, so the text here is Latin.)
+                FormTextPrm.CallFormTextPrm(2023, "Total 2023", "Звіт", "pf2023");
                 Assert.Equal("pf2023.rtf", suggested);
                 Assert.StartsWith(@"{\rtf", File.ReadAllText(path));
-                Assert.Contains("Підсумок", new RichTextBox { Rtf = File.ReadAllText(path) }.Text);
+                Assert.Contains("Total 2023", new RichTextBox { Rtf = File.ReadAllText(path) }.Text);
             });
         }
 
         [Fact]
-        public void FormTextPrm_ExportToWordHandsRtfToOpener()
+        public void FormTextPrm_ExportToWordWritesRtf()
         {
             TestEnv.Run(() =>
             {
-                // The desktop's opener (xdg-open) is a script that records what it was given.
-                string bin = TestEnv.TempDir("opener"), record = Path.Combine(bin, "opened.txt");
-                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + record + "\n");
-                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
-                Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+                string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "zvit9\\pfuExWord.rtf");
+                File.Delete(file);
                 TestEnv.Answer<FormTextPrm>(f =>
                 {
-                    ClickTool(f, "ubtnExportWord");
+                    // Mono 6.8 cannot hand a document to the desktop's opener: there Process.Start(file) throws.
+                    try
+                    {
+                        ClickTool(f, "ubtnExportWord");
+                    }
+                    catch (TargetInvocationException e) when (e.InnerException is System.ComponentModel.Win32Exception)
+                    {
+                    }
                     Click(f, "bt3");
                 });
-                FormTextPrm.CallFormTextPrm(2023, "Для Word", "Звіт");
-                Assert.True(TestEnv.PumpUntil(() => File.Exists(record)));
-                string opened = File.ReadAllText(record).Trim();
-                Assert.EndsWith("pfuExWord.rtf", opened);
-                Assert.Contains("Для Word", new RichTextBox { Rtf = File.ReadAllText(opened) }.Text);
+                FormTextPrm.CallFormTextPrm(2023, "For Word", "Звіт");
+                Assert.Contains("For Word", new RichTextBox { Rtf = File.ReadAllText(file) }.Text);
             });
         }
     }

@@ -139,6 +139,12 @@ namespace ZvitClientInterface.Tests
                 TestEnv.Answer<FormPacketsList>(f => { Field<Infragistics.Win.UltraWinEditors.UltraCheckEditor>(f, "uceUseToAll").Checked = true; Click(f, "btnOK"); });
                 Assert.True(FormPacketsList.CallFormPacketsList(102, 0, 1, Q1, EPeriodType.Quarter, ref card, ref form, ref toAll, true));
                 Assert.Equal((0, 100L, true), (card, form, toAll));
+
+                string shown = null;
+                TestEnv.Server.Row("FORM", "CODE", 102)["DATEEND"] = Q1.AddDays(-1);
+                TestEnv.Answer<MsgBox>(f => { shown = Text(f); f.DialogResult = DialogResult.OK; });
+                Assert.False(FormPacketsList.CallFormPacketsList(102, 0, 1, Q1, EPeriodType.Quarter, out card, out form));
+                Assert.Equal($"J0215408   Додаток 6 втратив чинність {Q1.AddDays(-1):dd.MM.yyyy}", shown);
             });
         }
 
@@ -166,29 +172,38 @@ namespace ZvitClientInterface.Tests
             });
 
         [Fact]
-        public void QuarterBudgetFormsAreExportedToDbfFilesInANewBox()
+        public void QuarterAndMonthBudgetFormsAreExportedToDbfFilesInANewBox()
         {
             TestEnv.Run(() =>
             {
                 Add("FORM", new { CODE = 200, CHARCODE = "F7KDZ15", NAME = "7д" });
+                Add("FORM", new { CODE = 201, CHARCODE = "F7MDZ09", NAME = "7д місячна" });
                 Add("CARD", new { CODE = 20, FORM = 200, ORGCODE = 1, PERDATE = Q1, PERTYPE = 10 });
+                Add("CARD", new { CODE = 21, FORM = 201, ORGCODE = 1, PERDATE = Q1, PERTYPE = 0 });
                 Add("CARDVALUE", new { CARDCODE = 20, FIELD = "R010G3", VALUE = "250.00" });
-                string dir = TestEnv.TempDir("budget");
+                Add("CARDVALUE", new { CARDCODE = 21, FIELD = "R010G4", VALUE = "7" });
+                string dir = TestEnv.TempDir("budget"), done = null;
                 Directory.CreateDirectory(Path.Combine(dir, "BOX(1)"));
-                TestEnv.Answer<FormExpBudget>(f =>
+                void Export(Action run)
                 {
-                    Field<UltraGrid>(f, "UGrid").Rows[0].Cells["CHK"].Value = 1;
-                    AnswerFolder(dir);
-                    Click(f, "btnOk");
-                });
-                string done = null;
-                TestEnv.Answer<MsgBox>(f => { done = Text(f); f.DialogResult = DialogResult.OK; });
-                new ExpBudget().ShowExpFrm_QuartedYearForms(new DateTime(Q1.Year, 5, 15), EPeriodType.Quarter, 1, false, false, false);
+                    TestEnv.Answer<FormExpBudget>(f =>
+                    {
+                        Field<UltraGrid>(f, "UGrid").Rows.Single().Cells["CHK"].Value = 1;
+                        AnswerFolder(dir);
+                        Click(f, "btnOk");
+                    });
+                    TestEnv.Answer<MsgBox>(f => { done = Text(f); f.DialogResult = DialogResult.OK; });
+                    run();
+                }
+                DataRow Dbf(string file) => FoxPro.DbfFile.Read(Path.Combine(dir, file), out _).Rows[0];
 
-                string box = Path.Combine(dir, "BOX(2)");
+                Export(() => new ExpBudget().ShowExpFrm_QuartedYearForms(new DateTime(Q1.Year, 5, 15), EPeriodType.Quarter, 1, false, false, false));
                 Assert.StartsWith("Вивантаження завершено", done);
-                DataTable dbf = FoxPro.DbfFile.Read(Path.Combine(box, "F7KDZ15_20.DBF"), out _);
-                Assert.Equal(("12345678", Q1, "R010G3", "250.00"), ((string)dbf.Rows[0]["EDRPOU"], (DateTime)dbf.Rows[0]["PERDATE"], (string)dbf.Rows[0]["FIELD"], (string)dbf.Rows[0]["VALUE"]));
+                DataRow row = Dbf("BOX(2)/F7KDZ15_20.DBF");
+                Assert.Equal(("12345678", Q1, "R010G3", "250.00"), ((string)row["EDRPOU"], (DateTime)row["PERDATE"], (string)row["FIELD"], (string)row["VALUE"]));
+
+                Export(() => new ExpBudget().ShowExpFrm(Q1.AddDays(14), EPeriodType.Month, 1, false, false));
+                Assert.Equal("7", Dbf("BOX(3)/F7MDZ09_21.DBF")["VALUE"]);
             });
         }
 
@@ -235,16 +250,23 @@ namespace ZvitClientInterface.Tests
                 Add("CARD", new { CODE = 30, FORM = 300, ORGCODE = 1, PERDATE = march, PERTYPE = 0, DOCNAME = "Зміни 1" });
                 Add("CARD", new { CODE = 31, FORM = 301, ORGCODE = 1, PERDATE = march, PERTYPE = 0, DOCNAME = "Зміни 2" });
                 Add("CARD", new { CODE = 32, FORM = 301, ORGCODE = 1, PERDATE = march.AddMonths(-1), PERTYPE = 0, DOCNAME = "Лютий" });
+                Add("CARD", new { CODE = 33, FORM = 301, ORGCODE = 1, PERDATE = march, PERTYPE = 0, DOCNAME = "Зміни 3" });
+                string shown = null;
                 TestEnv.Answer<FormZKosht>(f =>
                 {
-                    foreach (UltraGridRow row in Field<UltraGrid>(f, "UGrid").Rows)
+                    var rows = Field<UltraGrid>(f, "UGrid").Rows;
+                    foreach (UltraGridRow row in rows)
                         row.Cells["CHK"].Value = 1;
+                    TestEnv.Answer<MsgBox>(m => { shown = Text(m); m.DialogResult = DialogResult.OK; });
+                    Click(f, "btnOk");
+                    rows.Cast<UltraGridRow>().Single(r => (long)r.Cells["CARDCODE"].Value == 33).Cells["CHK"].Value = 0;
                     Field<Infragistics.Win.UltraWinEditors.UltraOptionSet>(f, "uosFormType").CheckedIndex = 1;
                     Click(f, "btnOk");
                 });
                 string prefix = null;
                 Assert.Equal(new long[] { 30, 31 }, FormZKosht.Run(march, ref prefix));
                 Assert.Equal("Zminv_", prefix);
+                Assert.Equal("Експорт можливий лише для одного звіту FDK0SH03 та/або FDPLAZ03", shown);
             });
         }
 
@@ -297,6 +319,7 @@ namespace ZvitClientInterface.Tests
                 finally
                 {
                     TestEnv.Window.CurrentTab = null;
+                    TestEnv.Window.RunMenuItem(SubSystems.None);
                 }
             });
         }

@@ -94,6 +94,7 @@ namespace ZvitClientInterface.Tests
 
                 Globals.Ctx = new Ctx(1, "admin", 1);
                 Assert.True(SubSystemAccess.IsAccess(SubSystems.Pay));
+                Globals.Ctx = null;
             });
         }
 
@@ -165,7 +166,7 @@ namespace ZvitClientInterface.Tests
                 FieldInfo mode = typeof(Globals).GetField("_InteropMode", BindingFlags.NonPublic | BindingFlags.Static);
                 var mgr = new UltraToolbarsManager(new System.ComponentModel.Container()) { ImageSizeSmall = new Size(20, 20), ImageSizeLarge = new Size(40, 40) };
                 mgr.Tools.AddRange(new ToolBase[] { new ButtonTool("btnAdd"), new ButtonTool("mine"), new ButtonTool("other") });
-                int Size(AppearanceBaseGetter get, string key) => (get(mgr.Tools[key].SharedProps) as Image)?.Width ?? 0;
+                int Size(Func<SharedProps, object> get, string key) => (get(mgr.Tools[key].SharedProps) as Image)?.Width ?? 0;
 
                 mode.SetValue(null, null);
                 MenuUtils.ChangeImagesForToolBarOld(mgr, true);
@@ -198,8 +199,6 @@ namespace ZvitClientInterface.Tests
                 Assert.Null(btnOther.Appearance.Image);
             });
         }
-
-        private delegate object AppearanceBaseGetter(SharedProps props);
 
         [Fact]
         public void MainWindowUtlHeaderClosesMaximizesRestoresMinimizesAndDrawsItsGlyphs()

@@ -117,17 +117,18 @@ namespace ZvitClientInterface.Tests
                 string page = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help", "banner10p.html");
                 var links = Regex.Matches(File.ReadAllText(page), "href=\"(medoc://[^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value);
                 Assert.Equal(new[] { "medoc://close", "medoc://gen", "medoc://nextime" }, links);
-                int shown = 0;
-                FollowLink(page, "medoc://gen", () => shown++);
-                FormWebBanner.RunBanner10p();
-                Assert.Equal(1, shown);
-                FollowLink(page, "medoc://nextime", () => shown++);
+                FollowLink(page, "medoc://nextime", () => { });
                 Assert.Equal(DialogResult.Retry, FormWebBanner.Run(page, 510, 330));
-                FollowLink(page, "medoc://close", () => shown++);
+                FollowLink(page, "medoc://close", () => { });
                 Assert.Equal(DialogResult.Retry, FormWebBanner.Run(page));
-                FollowLink(page, "medoc://gen", () => shown++);
+                FollowLink(page, "medoc://gen", () => { });
                 Assert.Equal(DialogResult.OK, FormWebBanner.Run(page));
                 Assert.Equal(DialogResult.Abort, FormWebBanner.Run("nosuchpage.html"));
+                // The code names the page with a Windows path (help\banner10p.html): Mono finds it with MONO_IOMAP=all.
+                bool shown = false;
+                FollowLink(page, "medoc://gen", () => shown = true);
+                FormWebBanner.RunBanner10p();
+                Assert.True(shown);
             });
         }
             /// <summary>The text of a PDF (poppler's pdftotext) and its page boxes in points.</summary>
@@ -140,7 +141,7 @@ namespace ZvitClientInterface.Tests
 
         private static string[] PdfPageSizes(string file)
         {
-            var psi = new ProcessStartInfo("pdfinfo", "-f 1 -l 999 \"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            var psi = new ProcessStartInfo("pdfinfo", "-f 1 -l 999 \"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             using (var p = Process.Start(psi))
                 return Regex.Matches(p.StandardOutput.ReadToEnd(), @"Page +\d+ size: +([\d.]+) x ([\d.]+)").Cast<Match>()
                     .Select(m => Math.Round(double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)) + "x" + Math.Round(double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture))).ToArray();
@@ -252,6 +253,56 @@ namespace ZvitClientInterface.Tests
                     DogPrint._GroupPrint = false;
                     DogPrint._PrinterSettings = null;
                 }
+            });
+        }
+            [Fact]
+        public void DogPrint_TextPagesReachThePrinter_WithCopies()
+        {
+            TestEnv.Run(() =>
+            {
+                DogPrint._PrinterSettings = null;
+                var text = new RichTextBox { Text = string.Join("\n", Enumerable.Range(1, 90).Select(i => "Рядок протоколу " + i)) };
+                string pdf = PrintedPdf(() => new DogPrint(text, new PrinterSettings { Copies = 2 }).Print());
+                string printed = PdfText(pdf);
+                Assert.Equal(4, PdfPageSizes(pdf).Length);
+                Assert.Equal(2, Regex.Matches(printed, "Рядок протоколу 1\\n").Count);
+                Assert.Equal(2, Regex.Matches(printed, "Рядок протоколу 90\\n").Count);
+
+                TestEnv.Answer<miveno.Printing.ZPrintDlgForm>(f => f.BtnPrint.PerformClick());
+                printed = PdfText(PrintedPdf(() => new DogPrint().PrintProtocol("Протокол перевірки помилок не знайдено", true)));
+                Assert.Contains("Протокол перевірки помилок не знайдено", printed);
+            });
+        }
+            [Fact]
+        public void PrintOtherDocInfo_PrintsTheReceiptsFromTheJournal_UpToTheAcceptedStatus()
+        {
+            TestEnv.Run(() =>
+            {
+                DogPrint._PrinterSettings = null;
+                string dir = TestEnv.TempDir("kvt");
+                var journal = TestEnv.Server.Store.Tables["CARDJOURNALOPER"];
+                void Entry(long code, DocSendStt status, string text)
+                {
+                    string proto = Path.Combine(dir, code + ".txt");
+                    File.WriteAllText(proto, text);
+                    var block = new System.Xml.Linq.XElement("OPBLOCK", new System.Xml.Linq.XAttribute("PROTOPATH", proto));
+                    journal.Rows.Add(code, 9001L, (short)status, "doc.xml", Encoding.UTF8.GetBytes(block.ToString()));
+                }
+                Entry(1, DocSendStt.GOVFirstKvt, "Квитанція №1 документ прийнято");
+                Entry(2, DocSendStt.GOVMsg, "Повідомлення податкової");
+                Entry(3, DocSendStt.GOVSecondKvt, "Квитанція №2 документ зареєстровано");
+                Entry(4, DocSendStt.RecIACKStatus, "Стан прийнято");
+                Entry(5, DocSendStt.GOVThirdKvt, "Квитанція після завершення");
+
+                string printed = PdfText(PrintedPdf(() => new DogPrint().PrintOtherDocInfo(9001, PrintDocAddInfo.Receipts)));
+                Assert.Matches("(?s)Квитанція №1 документ прийнято.*Квитанція №2 документ зареєстровано.*Стан прийнято", printed);
+                Assert.DoesNotContain("Повідомлення податкової", printed);
+                Assert.DoesNotContain("після завершення", printed);
+
+                TestEnv.Answer<miveno.Printing.ZPrintDlgForm>(f => f.BtnPrint.PerformClick());
+                printed = PdfText(PrintedPdf(() => new DogPrint().PrintOtherDocInfo(true, 9001, PrintDocAddInfo.GovMessages)));
+                Assert.Contains("Повідомлення податкової", printed);
+                Assert.DoesNotContain("Квитанція", printed);
             });
         }
     }

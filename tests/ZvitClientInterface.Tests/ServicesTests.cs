@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using DMF.Config;
+using Infragistics.Win.UltraWinEditors;
 using Newtonsoft.Json;
 using Xunit;
 using ZvitClientInterface.Client;
@@ -18,6 +20,22 @@ namespace ZvitClientInterface.Tests
     public class ServicesTests
     {
         private static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+
+        /// <summary>
+        /// Starts the patch timer as at a program start (a new timer and patch form, no statistics sent today)
+        /// and waits for its tick to refresh the view.
+        /// </summary>
+        private static bool RunPatchTimer()
+        {
+            UserConfig.GetConfig("OSDay").Remove(Globals.CurrentFirmEDRPOU);
+            typeof(UpdaterTimer).GetField("_UpdaterInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            TestEnv.Window.Calls.Clear();
+            TestEnv.Window.GetButtonToolByName("update_patch").SharedProps.AppearancesSmall.Appearance.Image = null;
+            UpdaterTimer.InitCheckRuntimeTimer();
+            bool done = TestEnv.PumpUntil(() => TestEnv.Window.Calls.Contains("RefreshView"), 20000);
+            UpdaterTimer.StopCheckForNewPatches();
+            return done;
+        }
 
         [Fact]
         public void MailSettingsAreFoundByTheAddressDomain()
@@ -124,21 +142,38 @@ namespace ZvitClientInterface.Tests
             {
                 TestEnv.Server.Store.Tables["PATCH"].Rows.Add("ZVIT_PATCH_001", 0, 0);
                 Globals.Ctx = new ZvitShared.Helpers.Ctx(1, "admin", 1);
-                UserConfig.GetConfig("OSDay").Remove(Globals.CurrentFirmEDRPOU);
-                TestEnv.Window.Calls.Clear();
                 TestEnv.Answer<FormNewPatchesList>(f => ((Button)Field(f, "ultraBtYes")).PerformClick());
-                UpdaterTimer.InitCheckRuntimeTimer();
-                bool done = TestEnv.PumpUntil(() => TestEnv.Window.Calls.Contains("RefreshView"), 20000);
-                UpdaterTimer.StopCheckForNewPatches();
-                Assert.True(done, string.Join(",", TestEnv.Window.Calls) + " stat=" + TestEnv.Server.Rows("OSDAYSTAT").Count() + " open=" + string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.Name + f.Visible)));
+                Assert.True(RunPatchTimer());
                 Assert.Equal(new[] { "InitUpdatePatchForm", "RaiseLoadPatches", "RefreshView" }, TestEnv.Window.Calls);
                 Assert.NotNull(TestEnv.Window.GetButtonToolByName("update_patch").SharedProps.AppearancesSmall.Appearance.Image);
                 Assert.Equal("12345678", Assert.Single(TestEnv.Server.Rows("OSDAYSTAT"))["EDRPOU"]);
+                Globals.Ctx = null;
             });
         }
 
         [Fact]
-        public void Net6RemovalIsAskedAndTheAnswerStored()
+        public void InTheNetworkVersionThePatchNoticeCanBeTurnedOff()
+        {
+            TestEnv.Run(() =>
+            {
+                TestEnv.Server.Store.Tables["PATCH"].Rows.Add("ZVIT_PATCH_002", 0, 0);
+                DMFEnvironment.CurrEnvironment["remote_server"] = "appserver";
+                Globals.HasUpdaterTimer = true;
+                bool yesHidden = false;
+                TestEnv.Answer<FormNewPatchesList>(f =>
+                {
+                    yesHidden = !((Control)Field(f, "ultraBtYes")).Visible;
+                    ((UltraCheckEditor)Field(f, "uCheckEditorShow")).Checked = true;
+                    ((Button)Field(f, "ultraBtNo")).PerformClick();
+                });
+                Assert.True(RunPatchTimer() && yesHidden);
+                Assert.False(Globals.HasUpdaterTimer);
+                Assert.DoesNotContain("RaiseLoadPatches", TestEnv.Window.Calls);
+            });
+        }
+
+        [Fact]
+        public void Net6RemovalIsAskedUntilCancelledAndEachAnswerStored()
         {
             TestEnv.Run(() =>
             {
@@ -148,22 +183,31 @@ namespace ZvitClientInterface.Tests
                 // Under Mono the Program Files folder is "", so the runtimes are looked for under the current folder,
                 // by InstallHelper as dotnet/shared/..., by NetRuntimesRemoval under one folder named dotnet\shared\....
                 string programFiles = TestEnv.TempDir("pf"), current = Environment.CurrentDirectory;
-                Directory.CreateDirectory(Path.Combine(programFiles, "dotnet", "shared", "Microsoft.WindowsDesktop.App", "6.0.36"));
-                string desktop = Directory.CreateDirectory(Path.Combine(programFiles, @"dotnet\shared\Microsoft.WindowsDesktop.App", "6.0.36")).FullName;
-                Directory.SetLastWriteTime(desktop, new DateTime(2025, 11, 1));
-                TestEnv.Answer<FormRemovalNet6>(f => f.DialogResult = DialogResult.Ignore);
-                Environment.CurrentDirectory = programFiles;
-                try
+                // Made by the shell, as MONO_IOMAP=all would map the second name onto the first.
+                System.Diagnostics.Process.Start("sh", "-c \"cd '" + programFiles + "' && mkdir -p dotnet/shared/Microsoft.WindowsDesktop.App/6.0.36 "
+                    + "'dotnet\\shared\\Microsoft.WindowsDesktop.App/6.0.36' && touch -d 2025-11-01 */*/*/6.0.36 'dotnet\\shared\\Microsoft.WindowsDesktop.App/6.0.36'\"").WaitForExit();
+                int asked = 0;
+                Func<DialogResult, RemovalStateItem[]> check = answer =>
                 {
-                    NetRuntimesRemoval.CheckNet6PackageForRemoval(true);
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = current;
-                }
-                DotNetRemovalState saved = JsonConvert.DeserializeObject<NetRuntimesRemovalJson>(File.ReadAllText(state)).DotNetRemovalState;
-                Assert.Equal(new[] { "True", "PendingRetry" }, new[] { saved.Dsk6.Found, saved.Dsk6.Result });
-                Assert.Equal(new[] { "", "PendingRetry" }, new[] { saved.Asp6.Found, saved.Asp6.Result });
+                    TestEnv.Answer<FormRemovalNet6>(f => { asked++; f.DialogResult = answer; });
+                    Environment.CurrentDirectory = programFiles;
+                    try
+                    {
+                        NetRuntimesRemoval.CheckNet6PackageForRemoval(true);
+                    }
+                    finally
+                    {
+                        Environment.CurrentDirectory = current;
+                    }
+                    DotNetRemovalState saved = JsonConvert.DeserializeObject<NetRuntimesRemovalJson>(File.ReadAllText(state)).DotNetRemovalState;
+                    return new[] { saved.Dsk6, saved.Asp6 };
+                };
+
+                RemovalStateItem[] items = check(DialogResult.Ignore);
+                Assert.Equal(new[] { "True", "", "PendingRetry", "PendingRetry" }, new[] { items[0].Found, items[1].Found, items[0].Result, items[1].Result });
+                Assert.Equal("CancelledByUser", check(DialogResult.Cancel)[0].Result);
+                Assert.Equal("CancelledByUser", check(DialogResult.Yes)[0].Result);
+                Assert.Equal(2, asked);
             });
         }
     }

@@ -50,6 +50,7 @@ namespace ZvitClientInterface.Tests
             Globals.MainWindow = Window;
             Globals.UserID = 1;
             Globals.UserLogin = "admin";
+            Globals.Ctx = new ZvitShared.Helpers.Ctx(1, "admin", 1);
             Globals.LoadOrgParams(1);
         }
 

@@ -19,17 +19,20 @@ namespace Infragistics.Win.UltraWinEditors
 
         public EditorButtonsCollection ButtonsRight { get; }
 
-        /// <summary>The date, or DBNull when empty (then nothing is shown).</summary>
+        /// <summary>The date, or DBNull when empty (then nothing is shown); ValueChanged also fires on emptying and refilling.</summary>
         public new object Value
         {
             get { return _IsNull ? (object)DBNull.Value : base.Value; }
             set
             {
+                bool wasNull = _IsNull;
                 _IsNull = value == null || value is DBNull;
-                if (!_IsNull)
-                    base.Value = Convert.ToDateTime(value);
                 CustomFormat = " ";
                 Format = _IsNull ? DateTimePickerFormat.Custom : DateTimePickerFormat.Short;
+                if (!_IsNull && base.Value != Convert.ToDateTime(value))
+                    base.Value = Convert.ToDateTime(value);
+                else if (_IsNull != wasNull)
+                    OnValueChanged(EventArgs.Empty);
             }
         }
     }

@@ -209,10 +209,13 @@ namespace Infragistics.Win.UltraWinGrid
                     continue;
                 col.Hidden = sc.Hidden;
                 col.Width = sc.Width;
-                col.Header.VisiblePosition = sc.Header.VisiblePosition;
+                col.Header.Position = sc.Header.VisiblePosition;
                 col.Header.Caption = sc.Header.Caption;
                 col.Group = sc.Group != null && Groups.Exists(sc.Group.Key) ? Groups[sc.Group.Key] : null;
             }
+            List<UltraGridColumn> order = OrderedColumns;
+            for (int i = 0; i < order.Count; i++)
+                order[i].Header.Position = i;
             SortedColumns.Clear();
             foreach (UltraGridColumn sc in src.SortedColumns)
                 if (Columns.Exists(sc.Key))
@@ -276,7 +279,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             col.Band = _Band;
             if (col.Header.VisiblePosition < 0)
-                col.Header.VisiblePosition = _Columns.Count;
+                col.Header.Position = _Columns.Count;
             _Columns.Add(col);
         }
 
@@ -300,7 +303,20 @@ namespace Infragistics.Win.UltraWinGrid
             _Caption = key;
         }
 
-        public int VisiblePosition { get; set; } = -1;
+        /// <summary>The raw position; a column header moves its column there (the others shift).</summary>
+        internal int Position = -1;
+
+        public int VisiblePosition
+        {
+            get { return Position; }
+            set { SetPosition(value); }
+        }
+
+        internal virtual void SetPosition(int value)
+        {
+            Position = value;
+        }
+
         public Appearance Appearance { get; set; } = new Appearance();
 
         public string Caption
@@ -312,9 +328,28 @@ namespace Infragistics.Win.UltraWinGrid
 
     public class ColumnHeader : HeaderBase
     {
+        private readonly UltraGridColumn _Column;
+
         internal ColumnHeader(UltraGridColumn column)
             : base(column.Key)
         {
+            _Column = column;
+        }
+
+        /// <summary>Moves the column to the position in its band's display order and renumbers the band's columns.</summary>
+        internal override void SetPosition(int value)
+        {
+            UltraGridBand band = _Column.Band;
+            if (band == null || value < 0)
+            {
+                Position = value;
+                return;
+            }
+            List<UltraGridColumn> order = band.OrderedColumns;
+            order.Remove(_Column);
+            order.Insert(Math.Min(value, order.Count), _Column);
+            for (int i = 0; i < order.Count; i++)
+                order[i].Header.Position = i;
         }
 
         public HeaderCheckBoxVisibility CheckBoxVisibility { get; set; }

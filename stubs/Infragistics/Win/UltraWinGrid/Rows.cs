@@ -566,13 +566,24 @@ namespace Infragistics.Win.UltraWinGrid
 
         public FilterComparisionOperator FilterOperator { get; set; }
 
+        private bool _Setting;
+
+        /// <summary>The operand being typed, else the operand of the band's filter on the column (none once it is cleared).</summary>
         public override object Value
         {
-            get { return _Operand; }
+            get
+            {
+                if (_Setting)
+                    return _Operand;
+                FilterConditionsCollection conds = Row.Band.ColumnFilters[Column].FilterConditions;
+                return conds.Count > 0 ? conds[0].CompareValue : DBNull.Value;
+            }
             set
             {
                 _Operand = value ?? DBNull.Value;
+                _Setting = true;
                 Grid.FilterCellChanged(this);
+                _Setting = false;
             }
         }
 

@@ -88,6 +88,7 @@ namespace Infragistics.Win.UltraWinGrid
         private readonly VScrollBar _VScroll = new VScrollBar();
         private readonly Dictionary<UltraGridColumn, Rectangle> _ColumnRects = new Dictionary<UltraGridColumn, Rectangle>();
         private List<UltraGridRow> _Displayed = new List<UltraGridRow>();
+        private bool _ActivateFirst;
 
         public UltraGrid()
         {
@@ -188,6 +189,7 @@ namespace Infragistics.Win.UltraWinGrid
             _ActiveRow = null;
             _ActiveCell = null;
             _TopRow = 0;
+            _ActivateFirst = true;
             DataChanged();
         }
 
@@ -332,7 +334,8 @@ namespace Infragistics.Win.UltraWinGrid
                 {
                     if (rows[0] == _ActiveRow)
                         s |= UltraGridState.RowFirst;
-                    if (rows[rows.Count - 1] == _ActiveRow)
+                    // A template add-row at the bottom comes after the last data row.
+                    if (rows[rows.Count - 1] == _ActiveRow && DisplayLayout.Override.AllowAddNew != AllowAddNew.TemplateOnBottom)
                         s |= UltraGridState.RowLast;
                 }
                 if (_ActiveCell != null)
@@ -512,14 +515,18 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The filter row drop-down: distinct values of the column plus the items a handler adds.</summary>
         private ComboBox FilterDropDown(UltraGridColumn column)
         {
+            // A handler may fill the list itself; Handled keeps the grid's own items (blanks, the column's values) out.
             ValueList vl = new ValueList();
-            vl.ValueListItems.Add(BlanksClass.Value, Resources.Customizer.GetCustomizedString("RowFilterDropDownBlanksItem"));
-            vl.ValueListItems.Add(NonBlanksClass.Value, Resources.Customizer.GetCustomizedString("RowFilterDropDownNonBlanksItem"));
-            foreach (var v in AllDataRows(column.Band).Select(r => r.Cells[column]).GroupBy(c => c.Text).OrderBy(g => g.Key))
-                if (v.Key.Length > 0)
-                    vl.ValueListItems.Add(v.First().Value, v.Key);
             BeforeRowFilterDropDownPopulateEventArgs e = new BeforeRowFilterDropDownPopulateEventArgs(column, vl);
             BeforeRowFilterDropDownPopulate?.Invoke(this, e);
+            if (!e.Handled)
+            {
+                vl.ValueListItems.Add(BlanksClass.Value, Resources.Customizer.GetCustomizedString("RowFilterDropDownBlanksItem"));
+                vl.ValueListItems.Add(NonBlanksClass.Value, Resources.Customizer.GetCustomizedString("RowFilterDropDownNonBlanksItem"));
+                foreach (var v in AllDataRows(column.Band).Select(r => r.Cells[column]).GroupBy(c => c.Text).OrderBy(g => g.Key))
+                    if (v.Key.Length > 0)
+                        vl.ValueListItems.Add(v.First().Value, v.Key);
+            }
             ComboBox cb = new ComboBox { DrawMode = DrawMode.OwnerDrawFixed };
             cb.TextChanged += (s, a) =>
             {
@@ -761,6 +768,13 @@ namespace Infragistics.Win.UltraWinGrid
                 y += h;
             }
             List<UltraGridRow> all = NavigableRows();
+            // As it shows a new source, the grid makes its first row the active one (the currency manager's position).
+            if (_ActivateFirst && all.Count > 0)
+            {
+                _ActivateFirst = false;
+                if (_ActiveRow == null)
+                    _ActiveRow = all[0];
+            }
             _VScroll.Maximum = Math.Max(0, all.Count - 1);
             _VScroll.LargeChange = Math.Max(1, ClientSize.Height / h - 1);
             _TopRow = Math.Min(_TopRow, Math.Max(0, all.Count - 1));
@@ -783,7 +797,9 @@ namespace Infragistics.Win.UltraWinGrid
             RowUIElement re = new RowUIElement(this, new Rectangle(0, y, width, h), row);
             parent.Add(re);
             UltraGridOverride o = DisplayLayout.Override;
-            Appearance ra = new Appearance { BackColor = ResolveBack(row.Appearance, row.IsActiveRow || row.Selected ? o.ActiveRowAppearance : null, o.RowAppearance, BackColor) };
+            // A selected row that is not the active one shows the system highlight (the default selected-row look).
+            Appearance state = row.IsActiveRow ? o.ActiveRowAppearance : row.Selected ? new Appearance() : null;
+            Appearance ra = new Appearance { BackColor = ResolveBack(row.Appearance, state, o.RowAppearance, BackColor) };
             ra.ForeColor = !row.Appearance.ForeColor.IsEmpty ? row.Appearance.ForeColor : ForeColor;
             if (row.IsGroupByRow)
             {
