@@ -54,9 +54,9 @@ EOF
     chown -R openldap:openldap /etc/ldap/slapd.d /var/lib/ldap $D
 fi
 mkdir -p /var/run/slapd && chown openldap:openldap /var/run/slapd
-ldapsearch -x -H ldap://127.0.0.1:10389 -b "" -s base >/dev/null 2>&1 ||
+(exec 3<>/dev/tcp/127.0.0.1/10389) 2>/dev/null ||
     slapd -h "ldap://127.0.0.1:10389/ ldaps://127.0.0.1:10636/ ldapi:///" -u openldap -g openldap -F /etc/ldap/slapd.d
-ldapsearch -x -H ldap://127.0.0.1:10390 -b "" -s base >/dev/null 2>&1 ||
+(exec 3<>/dev/tcp/127.0.0.1/10390) 2>/dev/null ||
     slapd -h "ldap://127.0.0.1:10390/" -u openldap -g openldap -f $D/noanon.conf
 if [ ! -f $D/configured ]; then
     ldapadd -Q -Y EXTERNAL -H ldapi:/// >/dev/null <<EOF

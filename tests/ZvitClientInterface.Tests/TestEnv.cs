@@ -51,6 +51,9 @@ namespace ZvitClientInterface.Tests
             Globals.UserID = 1;
             Globals.UserLogin = "admin";
             Globals.Ctx = new ZvitShared.Helpers.Ctx(1, "admin", 1);
+            // The session's caches belong to the previous server.
+            SubSystemAccess.ResetCache();
+            ZvitShared.Helpers.CtxDetached.ClearCache();
             Globals.LoadOrgParams(1);
         }
 
