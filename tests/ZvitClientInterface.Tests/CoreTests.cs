@@ -254,6 +254,29 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
+        public void F1OpensTheHelpFileListedForTheFormAndSubsystem()
+        {
+            TestEnv.Run(() =>
+            {
+                // Mono opens help through the viewer program MONO_HELP_VIEWER names; touch leaves the file it is given.
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", "touch");
+                string help = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help")).FullName;
+                File.Delete(Path.Combine(help, "pay.chm"));
+                TestEnv.Server.Store.Tables["HELPINFO"].Rows.Add("HelpInfo.xml", "Dialog", "Zp", "other.chm");
+                TestEnv.Server.Store.Tables["HELPINFO"].Rows.Add("HelpInfo.xml", "Dialog", "Pay", "pay.chm");
+                TestEnv.Window.RunMenuItem(SubSystems.Pay);
+                using (var dialog = new Dialog())
+                {
+                    dialog.Show();
+                    typeof(FormZBase).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { new KeyEventArgs(Keys.F1) });
+                }
+                TestEnv.Window.RunMenuItem(SubSystems.None);
+                Assert.True(TestEnv.PumpUntil(() => File.Exists(Path.Combine(help, "pay.chm")), 5000));
+                Assert.False(File.Exists(Path.Combine(help, "other.chm")));
+            });
+        }
+
+        [Fact]
         public void PlayAsyncPlaysWhenSoundIsOnAndReturnsAtOnceWhenOff()
         {
             TestEnv.Run(() =>
