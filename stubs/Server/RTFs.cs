@@ -10,7 +10,11 @@ namespace Server
 {
     public partial class AppServer : IRTFs
     {
-        private void SchemaRTFs() => AddSchema("CARD", new[] { ("ROUTE", typeof(int)) });
+        private void SchemaRTFs()
+        {
+            AddSchema("CARD", new[] { ("ROUTE", typeof(int)) });
+            AddSchema("RDCARD", new[] { ("NUM", typeof(string)), ("DOCDATE", typeof(DateTime)) });
+        }
 
         /// <summary>A reference book is the store table named after the book (without "PVLT_"): its names with their codes.</summary>
         public Dictionary<string, int> GetRefBookValues(ProposedValListType book)
@@ -23,8 +27,9 @@ namespace Server
 
         public RTFDocRoute GetDocRoute(long cardCode) => Card(cardCode)["ROUTE"] is int route ? (RTFDocRoute)route : 0;
 
-        public string GetCharcodeByCardcode(long cardCode) => throw new NotImplementedException();
+        public string GetCharcodeByCardcode(long cardCode) => (string)Row("RDCARD", "CODE", cardCode)?["CHARCODE"];
 
-        public string GetRDCardNumDate(long cardCode) => throw new NotImplementedException();
+        public string GetRDCardNumDate(long cardCode) =>
+            Row("RDCARD", "CODE", cardCode) is DataRow r ? string.Format("№ {0} від {1:dd.MM.yyyy}", r["NUM"], r["DOCDATE"]) : "";
     }
 }

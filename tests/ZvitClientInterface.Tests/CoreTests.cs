@@ -185,6 +185,15 @@ namespace ZvitClientInterface.Tests
         {
             TestEnv.Run(() =>
             {
+                DataRow card = TestEnv.Server.Store.Tables["CARD"].NewRow();
+                card["CODE"] = 50L; card["FORM"] = 0L; card["PERDATE"] = new DateTime(2026, 1, 1); card["PERTYPE"] = (int)EPeriodType.Quarter; card["DOCNAME"] = "Договір";
+                TestEnv.Server.Store.Tables["CARD"].Rows.Add(card);
+                TestEnv.Server.Store.Tables["RDCARD"].Rows.Add(50L, "RD001");
+                TestEnv.Server.Row("RDCARD", "CODE", 50)["NUM"] = "7";
+                TestEnv.Server.Row("RDCARD", "CODE", 50)["DOCDATE"] = new DateTime(2026, 2, 3);
+                Globals.CopyEventDoc(50);
+                Assert.EndsWith("  RD001  Договір  № 7 від 03.02.2026", (string)TestEnv.Server.Rows("EVENTS").Single()["TEXT"]);
+                TestEnv.Server.Rows("EVENTS").Single().Delete();
                 Globals.CurrentEvent(LogEnum.reDocCopy, "копія", 77);
                 Globals.CurrentUserEvent(LogEnum.reDocCopy, "користувач");
                 var rows = TestEnv.Server.Rows("EVENTS").ToList();
