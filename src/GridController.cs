@@ -2261,6 +2261,7 @@ namespace ZvitClientInterface
                 }
                 if (Found)
                 {
+                    SeekRestart = false;
                     return;
                 }
                 if (CancelSearch)

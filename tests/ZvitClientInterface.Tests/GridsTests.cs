@@ -282,6 +282,12 @@ namespace ZvitClientInterface.Tests
                     s.MachCase = true;
                     next();
                     Assert.Equal("0:NOTE", found.Last());
+                    // Past the end a second time the restart is offered again.
+                    next(); next();
+                    TestEnv.Answer<MsgBox>(m => { asked = MsgText(m); m.DialogResult = DialogResult.No; });
+                    asked = null;
+                    next();
+                    Assert.StartsWith("Пошук дійшов до кінця таблиці.", asked);
                     s.SearchText = "Немає";
                     TestEnv.Answer<MsgBox>(m => { asked = MsgText(m); m.DialogResult = DialogResult.OK; });
                     find.PerformClick();
