@@ -76,7 +76,7 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
-        public void CheckBoxDialog_RadioGivesChosenText_CancelAndOtherTypeGiveEmpty()
+        public void CheckBoxDialog_RadioGivesChosenText_NoneCancelAndOtherTypeGiveEmpty()
         {
             TestEnv.Run(() =>
             {
@@ -88,6 +88,8 @@ namespace ZvitClientInterface.Tests
                     ((Button)f.AcceptButton).PerformClick();
                 });
                 Assert.Equal("c", CheckBoxDialog.Show("Виберіть", 2, "a|#b|c"));
+                TestEnv.Answer<CheckBoxDialog>(f => ((Button)f.AcceptButton).PerformClick());
+                Assert.Equal("", CheckBoxDialog.Show("Виберіть", 2, "a|b"));
                 TestEnv.Answer<CheckBoxDialog>(f => ((Button)f.CancelButton).PerformClick());
                 Assert.Equal("", CheckBoxDialog.Show("Виберіть", 1, "#a|b"));
                 Assert.Equal("", CheckBoxDialog.Show("Виберіть", 3, "#a|b"));
