@@ -18,7 +18,7 @@ slapd slapd/purge_database boolean true
 slapd slapd/move_old_database boolean true
 EOF
     apt-get update -qq
-    apt-get install -y -qq slapd ldap-utils >/dev/null
+    apt-get install -y -qq slapd ldap-utils openssl >/dev/null
     # Debian's own instance (where the machine starts services) is not the one the tests use
     invoke-rc.d slapd stop >/dev/null 2>&1 || true
 fi
