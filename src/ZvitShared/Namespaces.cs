@@ -1,3 +1,2 @@
 // Namespaces of the program that the library's files import but take no type from.
-namespace ZvitShared.Clients { }
 namespace ZvitShared.Constants { }
