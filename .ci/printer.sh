@@ -4,7 +4,7 @@
 # pdftotext/pdfinfo/pdftoppm read it back. chromium is the browser behind the WebView2 stand-in.
 set -euo pipefail
 export DEBIAN_FRONTEND=noninteractive
-if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ] || ! command -v pdftotext >/dev/null || ! command -v chromium >/dev/null || ! command -v pdftotext >/dev/null; then
+if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ] || ! command -v pdftotext >/dev/null || ! command -v chromium >/dev/null; then
     apt-get update -qq
     apt-get install -y -qq cups printer-driver-cups-pdf poppler-utils chromium >/dev/null
 fi
