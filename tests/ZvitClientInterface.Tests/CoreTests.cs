@@ -242,23 +242,27 @@ namespace ZvitClientInterface.Tests
             TestEnv.Run(() =>
             {
                 bool waitWhileModal = false;
-                DialogResult second = DialogResult.None;
-                var parent = new Form();
-                TestEnv.Answer<Dialog>(f =>
-                {
-                    waitWhileModal = TestEnv.Window.WaitVisible;
-                    // A second copy with the same owner and parent is closed at once with Cancel.
-                    var first = new Dialog { TopLevel = false, Parent = parent };
-                    first.Show();
-                    var copy = new Dialog { TopLevel = false, Parent = parent };
-                    copy.Show();
-                    second = copy.IsDisposed || !copy.Visible ? DialogResult.Cancel : DialogResult.OK;
-                    f.DialogResult = DialogResult.OK;
-                });
+                TestEnv.Answer<Dialog>(f => { waitWhileModal = TestEnv.Window.WaitVisible; f.DialogResult = DialogResult.OK; });
                 Assert.Equal(DialogResult.OK, new Dialog().ShowDialog());
                 Assert.True(waitWhileModal);
                 Assert.False(TestEnv.Window.WaitVisible);
-                Assert.Equal(DialogResult.Cancel, second);
+
+                // A second copy with the same owner and parent is closed at once with Cancel; another parent is not.
+                var parent = new Form();
+                var other = new Form();
+                parent.Show();
+                other.Show();
+                // (Mono's Show goes on after a blocked copy has closed itself in Load, and then finds it disposed.)
+                Func<Form, Dialog> open = p => { var d = new Dialog { TopLevel = false, Parent = p }; try { d.Show(); } catch (ObjectDisposedException) { } return d; };
+                Func<Dialog, bool> blocked = d => (bool)typeof(FormZBase).GetProperty("IsDuplicateBlocked", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d);
+                Dialog first = open(parent), copy = open(parent), elsewhere = open(other);
+                Assert.False(blocked(first));
+                Assert.True(blocked(copy));
+                Assert.Equal(DialogResult.Cancel, copy.DialogResult);
+                Assert.True(copy.IsDisposed);
+                Assert.False(blocked(elsewhere));
+                parent.Dispose();
+                other.Dispose();
             });
         }
 
