@@ -84,10 +84,10 @@ namespace ZvitClientInterface.Tests
                 {
                     var set = f.Controls.OfType<UltraOptionSet>().Single();
                     Assert.Equal("b", set.CheckedItem.DisplayText);
-                    set.CheckedIndex = 2;
+                    set.CheckedIndex = 0;
                     ((Button)f.AcceptButton).PerformClick();
                 });
-                Assert.Equal("c", CheckBoxDialog.Show("Виберіть", 2, "a|#b|c"));
+                Assert.Equal("a", CheckBoxDialog.Show("Виберіть", 2, "a|#b|c"));
                 TestEnv.Answer<CheckBoxDialog>(f => ((Button)f.AcceptButton).PerformClick());
                 Assert.Equal("", CheckBoxDialog.Show("Виберіть", 2, "a|b"));
                 TestEnv.Answer<CheckBoxDialog>(f => ((Button)f.CancelButton).PerformClick());
@@ -132,8 +132,7 @@ namespace ZvitClientInterface.Tests
                 });
                 Assert.True(dr.ShowDialog(new Exception("Таймаут")));
                 Assert.Equal(1, lost);
-                Assert.Contains("srv.local:8080", message);
-                Assert.EndsWith(Environment.NewLine + "Таймаут", message);
+                Assert.Equal("Втрачено з'єднання з сервером srv.local:8080." + Environment.NewLine + "Таймаут", message);
                 Assert.False(dr.Terminate);
             });
         }
@@ -198,20 +197,15 @@ namespace ZvitClientInterface.Tests
                 table.Columns.Add("NAME");
                 table.Rows.Add("перший");
                 table.Rows.Add("другий");
-                int rows = -1;
+                string[] shown = null;
                 TestEnv.Answer<FormTableContents>(f =>
                 {
-                    rows = Field<DataGridView>(f, "dataGridView1").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow);
+                    shown = Field<DataGridView>(f, "dataGridView1").Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                        .Select(r => (string)r.Cells[0].Value).ToArray();
                     f.Close();
                 });
                 FormTableContents.Run(table);
-                Assert.Equal(2, rows);
-                var f2 = new FormTableContents(table);
-                f2.Show();
-                Application.DoEvents();
-                Assert.Equal("другий", Field<DataGridView>(f2, "dataGridView1").Rows[1].Cells[0].Value);
-                f2.Close();
-                Application.DoEvents();
+                Assert.Equal(new[] { "перший", "другий" }, shown);
             });
         }
 
@@ -247,6 +241,7 @@ namespace ZvitClientInterface.Tests
                 worker.Start();
                 Assert.True(TestEnv.PumpUntil(() => !worker.IsAlive));
                 Assert.Equal("З потоку:Тіло", Prop(balloon(), "Title") + ":" + Prop(balloon(), "Text"));
+                Assert.False(balloon().InvokeRequired);
                 close();
             });
         }
@@ -358,11 +353,16 @@ namespace ZvitClientInterface.Tests
                 });
                 Assert.Equal(1, FormTextPrm.CallFormTextPrm(2023, "Що робити?", "Питання", "q", variants));
                 int fromWorker = -5;
-                TestEnv.Answer<FormTextPrm>(f => MouseClick(Answers(f)[2]));
+                bool onUi = false;
+                TestEnv.Answer<FormTextPrm>(f =>
+                {
+                    onUi = !f.InvokeRequired;
+                    MouseClick(Answers(f)[2]);
+                });
                 var worker = new Thread(() => fromWorker = FormTextPrm.CallFormTextPrmSafe(2023, "Що робити?", "Питання", "q", variants));
                 worker.Start();
                 Assert.True(TestEnv.PumpUntil(() => !worker.IsAlive));
-                Assert.Equal(2, fromWorker);
+                Assert.Equal((2, true), (fromWorker, onUi));
             });
         }
 
@@ -483,8 +483,8 @@ namespace ZvitClientInterface.Tests
                     Click(f, "bt3");
                 });
                 // (Mono's RTF writer does not keep Cyrillic letters, so the text here is Latin.)
-                FormTextPrm.CallFormTextPrm(2023, "Total 2023", "Звіт", "pf2023");
-                Assert.Equal("pf2023.rtf", suggested);
+                FormTextPrm.CallFormTextPrm(2023, "Total 2023", "Звіт", "total");
+                Assert.Equal("total.rtf", suggested);
                 Assert.StartsWith(@"{\rtf", File.ReadAllText(path));
                 Assert.Contains("Total 2023", new RichTextBox { Rtf = File.ReadAllText(path) }.Text);
             });

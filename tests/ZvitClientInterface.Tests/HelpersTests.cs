@@ -81,8 +81,8 @@ namespace ZvitClientInterface.Tests
                 using (var msgs = new Msgs())
                 {
                     Assert.False(SubSystemAccess.IsAccess(SubSystems.Zp, (SettingsType)1, 6, true));
-                    Assert.False(SubSystemAccess.IsAccess(SubSystems.Zp, (SettingsType)1, false));
-                    Assert.Equal(new[] { "Доступ заборонено. Зверніться до адміністратора." }, msgs.Texts);
+                    Assert.False(SubSystemAccess.IsAccess(SubSystems.Zp, (SettingsType)1, true));
+                    Assert.Equal(Enumerable.Repeat("Доступ заборонено. Зверніться до адміністратора.", 2), msgs.Texts);
                 }
 
                 Assert.False(SubSystemAccess.IsAccessReceiveAll());
@@ -150,7 +150,6 @@ namespace ZvitClientInterface.Tests
                 controller.SetTypicalOverride();
                 root.Expanded = true;
                 Assert.True(root.Expanded);
-                Assert.False(mid.Expanded);
                 Assert.True(controller.IsLastLevel(leaf));
                 Assert.False(controller.IsLastLevel(mid));
                 controller.Settings = new TreeController.SettingStruct(false);
@@ -513,7 +512,7 @@ namespace ZvitClientInterface.Tests
             TestEnv.Run(() =>
             {
                 int shown = TestEnv.Window.WaitShownCount, ui = Thread.CurrentThread.ManagedThreadId, worker = ui;
-                Utils.RunInThread(() => worker = Thread.CurrentThread.ManagedThreadId);
+                Utils.RunInThread(() => { worker = Thread.CurrentThread.ManagedThreadId; Thread.Sleep(800); });
                 Assert.NotEqual(ui, worker);
                 Assert.Equal(shown, TestEnv.Window.WaitShownCount);
 

@@ -17,6 +17,7 @@ namespace ZvitClientInterface.Tests
     public static class TestEnv
     {
         private static Form _invoker;
+        private static Exception _answerError;
         public static Server.AppServer Server { get; private set; }
         public static Host.MainWindow Window { get; private set; }
 
@@ -66,8 +67,11 @@ namespace ZvitClientInterface.Tests
             {
                 try
                 {
+                    _answerError = null;
                     Reset();
                     body();
+                    if (_answerError != null)
+                        throw _answerError;
                 }
                 catch (Exception e)
                 {
@@ -89,7 +93,16 @@ namespace ZvitClientInterface.Tests
                     return;
                 timer.Stop();
                 timer.Dispose();
-                action(form);
+                try
+                {
+                    action(form);
+                }
+                catch (Exception error)
+                {
+                    // A failing answer closes the dialog, and the test fails with it.
+                    _answerError = error;
+                    form.Close();
+                }
             };
             timer.Start();
         }
