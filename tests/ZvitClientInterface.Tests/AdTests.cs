@@ -45,7 +45,11 @@ namespace ZvitClientInterface.Tests
             Assert.EndsWith("Ім’я сервера не відповідає сертифікату LDAPS.", message);
             Assert.False(AdConnectionValidator.ValidateLdapsCertificate(new X509Certificate2(Path.Combine(data, "expired.cer")), "zvit.test", out message));
             Assert.EndsWith("Перевірте сертифікат сервера.", message);
-            Assert.False(AdConnectionValidator.ValidateLdapsCertificate(new X509Certificate2(Path.Combine(data, "clientauth.cer")), "zvit.test", out message));
+            // Signed by the trusted test CA, valid, with the right name, but for client authentication only.
+            string clientAuth = Path.Combine(TestEnv.TempDir("ad"), "clientauth.crt");
+            System.Diagnostics.Process.Start("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout /dev/null -out " + clientAuth + " -days 30 -subj /CN=zvit.test"
+                + " -CA /var/lib/zvit-ldap/ca.crt -CAkey /var/lib/zvit-ldap/ca.key -addext subjectAltName=DNS:zvit.test -addext extendedKeyUsage=clientAuth").WaitForExit();
+            Assert.False(AdConnectionValidator.ValidateLdapsCertificate(new X509Certificate2(clientAuth), "zvit.test", out message));
             Assert.EndsWith("Перевірте сертифікат сервера.", message);
         }
 

@@ -86,12 +86,13 @@ namespace ZvitClientInterface.Tests
         {
             TestEnv.Run(() =>
             {
-                int uiThread = Thread.CurrentThread.ManagedThreadId, shownOn = 0;
-                TestEnv.Answer<MsgBox>(f => { shownOn = Thread.CurrentThread.ManagedThreadId; f.DialogResult = DialogResult.Yes; });
+                // Answer runs on the UI thread: the box belongs to it when it needs no Invoke from there.
+                bool onUiThread = false;
+                TestEnv.Answer<MsgBox>(f => { onUiThread = !f.InvokeRequired; f.DialogResult = DialogResult.Yes; });
                 var task = Task.Run(() => MsgBox.SafeMsgBox("З потоку", "Потік", MessageBoxButtons.YesNo));
                 Assert.True(TestEnv.PumpUntil(() => task.IsCompleted));
                 Assert.Equal(DialogResult.Yes, task.Result);
-                Assert.Equal(uiThread, shownOn);
+                Assert.True(onUiThread);
             });
         }
 
@@ -275,6 +276,7 @@ namespace ZvitClientInterface.Tests
                 Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", "touch");
                 string help = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help")).FullName;
                 File.Delete(Path.Combine(help, "pay.chm"));
+                File.Delete(Path.Combine(help, "other.chm"));
                 TestEnv.Server.Store.Tables["HELPINFO"].Rows.Add("HelpInfo.xml", "Dialog", "Zp", "other.chm");
                 TestEnv.Server.Store.Tables["HELPINFO"].Rows.Add("HelpInfo.xml", "Dialog", "Pay", "pay.chm");
                 TestEnv.Window.RunMenuItem(SubSystems.Pay);

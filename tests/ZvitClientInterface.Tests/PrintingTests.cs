@@ -61,7 +61,7 @@ namespace ZvitClientInterface.Tests
                         TestEnv.Answer<MsgBox>(m => { warned = true; m.DialogResult = DialogResult.OK; });
                         Field<Button>(form, "bOK").PerformClick();
                         Assert.True(warned);
-                        Assert.True(form.Visible);
+                        Assert.Equal(DialogResult.None, form.DialogResult);
                         Field<UltraCheckEditor>(form, "uchCopy").Checked = true;
                         Field<Button>(form, "bOK").PerformClick();
                     });
@@ -90,7 +90,7 @@ namespace ZvitClientInterface.Tests
                     {
                         var click = typeof(Form).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
                         click.Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 100, 10, 0) });
-                        Assert.True(form.Visible);
+                        Assert.Equal(DialogResult.None, form.DialogResult);
                         click.Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, form.ClientSize.Width - 10, 10, 0) });
                     });
                     Assert.Equal(DialogResult.Cancel, f.ShowDialog());
