@@ -339,9 +339,11 @@ namespace ZvitClientInterface.Tests
                         ug.Rows.Single(r => (string)r.Cells["Key"].Value == "ID").Activate();
                         Tool(f, "ButtonToolDown");
                         Assert.True(b.Columns["FLAG"].Hidden);
+                        f.HideEmptyColumns = false;
                         Call(Field<SimpleButton>(f, "ubtCancel"), "OnClick", EventArgs.Empty);
                     });
                     Assert.Equal(DialogResult.Cancel, gc.Show());
+                    Assert.True(gc.HideEmptyColumns);
                     Assert.Equal(0, b.Columns["ID"].Header.VisiblePosition);
                     Assert.False(b.Columns["FLAG"].Hidden);
                     Assert.True(b.Columns["DT"].Hidden);
@@ -376,6 +378,7 @@ namespace ZvitClientInterface.Tests
                 t.Columns.Add("EMPTY");
                 foreach (DataRow r in t.Rows)
                     r["SEL"] = false;
+                t.Rows[0]["EMPTY"] = "";
                 using (Shown(t, out UltraGrid g))
                 {
                     GridController gc = new GridController(g);
@@ -385,6 +388,7 @@ namespace ZvitClientInterface.Tests
                     List<int> ids = new List<int>();
                     gc.ForEachSelectedRow(r => { ids.Add((int)r.Cells["ID"].Value); return true; });
                     Assert.Equal(new[] { 2, 4 }, ids);
+                    Assert.False(GridController.IsEmpty(g));
                     Assert.Equal(2, GridController.GetSelectedRows(g).Length);
                     GridController.SetSelectedRow(g, g.Rows[2]);
                     Assert.Same(g.Rows[2], GridController.GetSelectedRows(g).Single());
@@ -739,15 +743,16 @@ namespace ZvitClientInterface.Tests
                 using (Shown(Docs(), out UltraGrid g))
                 {
                     UGridSelRows<int> sel = new UGridSelRows<int>(g, "ID");
-                    g.Rows[3].Selected = true;
+                    g.Rows[2].Selected = true;
                     g.Rows[1].Selected = true;
                     sel.SaveSelectedRows();
                     DataTable t = Docs();
                     t.DefaultView.Sort = "ID DESC";
                     g.DataSource = t.DefaultView;
                     sel.LoadSelectedRows();
-                    Assert.Equal(new[] { 4, 2 }, g.Selected.Rows.Cast<UltraGridRow>().Select(r => (int)r.Cells["ID"].Value));
-                    Assert.Equal(4, g.ActiveRow.Cells["ID"].Value);
+                    // The first saved key's row becomes active, not the top row (ID 4).
+                    Assert.Equal(new[] { 3, 2 }, g.Selected.Rows.Cast<UltraGridRow>().Select(r => (int)r.Cells["ID"].Value));
+                    Assert.Equal(3, g.ActiveRow.Cells["ID"].Value);
                 }
             });
         }
