@@ -84,7 +84,9 @@ namespace ZvitClientInterface.Tests
             TestEnv.Run(() =>
             {
                 AddFirmDocs();
-                string file = CreateBackup(SampleFirm());
+                BakFirms both = SampleFirm();
+                both.Add(new BakFirm { EDRPOU = "87654321", Dept = "" });
+                string file = CreateBackup(both);
 
                 foreach (DataRow r in Rows("CARD", "ORGCODE", 1L).SelectMany(c => new[] { "CARDVALUE", "CARDJOURNALOPER", "DOCSIGN" }.SelectMany(t => Rows(t, "CARDCODE", c["CODE"])))
                     .Concat(Rows("CARD", "ORGCODE", 1L)).Concat(Rows("ORGADR", "ORG", 1L)).Concat(Rows("ORG", "CODE", 1L)).ToList())
@@ -98,6 +100,7 @@ namespace ZvitClientInterface.Tests
                 Assert.NotEqual(10L, card["CODE"]);
                 Assert.True(card.IsNull("MODUSER"));
                 Assert.Single(Rows("CARD", "ORGCODE", 2L));
+                Assert.Single(Rows("ORG", "EDRPOU", "87654321"));
             });
         }
 
@@ -331,6 +334,7 @@ namespace ZvitClientInterface.Tests
                 Assert.False(Backup.Backup.CheckConnectedOrg(SampleFirm(), out list));
                 Assert.Equal("ЄДРПОУ:'12345678' Комп’ютер:'PC2' Користувач:'buh'", list);
                 Assert.True(Backup.Backup.CheckConnectedOrg(new BakFirms { new BakFirm { EDRPOU = "87654321", Dept = "" } }, out list));
+                Assert.True(Backup.Backup.CheckConnectedOrg(new BakFirms { new BakFirm { EDRPOU = "12345678", Dept = "01" } }, out list));
             });
         }
 

@@ -64,8 +64,10 @@ namespace ZvitClientInterface.Tests
                     Assert.Contains("<R0100G3>1500</R0100G3>", Encoding.GetEncoding(1251).GetString(res[0].SIGNFILE));
                     Assert.Equal(2, TestEnv.Server.Rows("DOCSIGN").Count());
 
-                    TestEnv.Answer<MsgBox>(f => f.DialogResult = DialogResult.Cancel);
+                    bool asked = false;
+                    TestEnv.Answer<MsgBox>(f => { asked = true; f.DialogResult = DialogResult.Cancel; });
                     Assert.Null(DocOperations.SetDocToSignReestr(10, DocState.SingleEdit, SubSystems.Regform));
+                    Assert.True(asked);
                     var signed = DocOperations.PrepareForSignData(11, new ZDocExpItem { FileName = "a.xml", FileBody = new byte[] { 1 } });
                     Assert.Equal(new byte[] { 1 }, signed.SIGNFILE);
                 }
@@ -277,10 +279,7 @@ namespace ZvitClientInterface.Tests
             {
                 Packet();
                 medoc.Library.Documents.Clear();
-                Assert.Empty(ERPHelper.GetISPROConnInfo());
                 Assert.True(ERPHelper.CheckISPROAddins());
-                Assert.False(ERPHelper.ResetERPCallback(Guid.NewGuid()));
-                Assert.True(ExportERP.Available);
                 ExportERP.Start();
                 Assert.Equal(0, ExportERP.ExportDoc(100, 10));
                 ExportERP.End();

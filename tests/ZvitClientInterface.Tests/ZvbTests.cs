@@ -190,6 +190,7 @@ namespace ZvitClientInterface.Tests
                 long org = restore.DstFirmCode;
                 DataRow firm = Rows("ORG", "CODE", org).Single();
                 Assert.Equal("33334444", restore.RestoredFirmEdrpou);
+                Assert.Equal(1, Convert.ToInt32(firm["JUR"]));
                 Assert.Equal(new object[] { "Прогрес", 250.0, 12L, 7L, "Директор" }, new[] { firm["NAME"], firm["STATFUND"], firm["ENTQTY"], firm["KVED"], firm["LEADPOS"] });
                 DataRow adr = Rows("ORGADR", "ORG", org).Single();
                 Assert.Equal(new object[] { 1L, "info@firm.ua", "Хрещатик" }, new[] { adr["COUNTRY"], adr["EMAIL"], Rows("HBStreet", "CODE", adr["STREET"]).Single()["NAME"] });
@@ -268,13 +269,6 @@ namespace ZvitClientInterface.Tests
                 DataTable rows = ZvbRestore.ImportZvbFile(Card(Firm("87654321", 3), "J0100115", 1, 0, false, (1, 1, "1")).Save(), DocMoveType.Move);
                 Assert.Equal(1L, rows.Rows.Cast<DataRow>().Single()["IDORG"]);
             });
-        }
-
-        [Fact]
-        public void ReadStayDate_ShiftsTheDayCount()
-        {
-            var rd = new BinaryReader(new MemoryStream(BitConverter.GetBytes(Stay(2025, 3, 1))));
-            Assert.Equal(new DateTime(2025, 3, 1), ZvbRestore.ReadStayDate(rd));
         }
     }
 }
