@@ -18,6 +18,7 @@ namespace ZvitClientInterface.Tests
     {
         private static Form _invoker;
         private static Exception _answerError;
+        private static readonly System.Collections.Generic.List<System.Windows.Forms.Timer> _answers = new System.Collections.Generic.List<System.Windows.Forms.Timer>();
         public static Server.AppServer Server { get; private set; }
         public static Host.MainWindow Window { get; private set; }
 
@@ -65,9 +66,19 @@ namespace ZvitClientInterface.Tests
             Exception error = null;
             _invoker.Invoke(new Action(() =>
             {
+                // A dialog left without an answer is closed after two minutes, and the test fails.
+                var watchdog = new System.Windows.Forms.Timer { Interval = 120000 };
+                watchdog.Tick += (s, e) =>
+                {
+                    watchdog.Stop();
+                    _answerError = new TimeoutException("A dialog was left without an answer.");
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                        f.Close();
+                };
                 try
                 {
                     _answerError = null;
+                    watchdog.Start();
                     Reset();
                     body();
                     if (_answerError != null)
@@ -76,6 +87,13 @@ namespace ZvitClientInterface.Tests
                 catch (Exception e)
                 {
                     error = e;
+                }
+                finally
+                {
+                    watchdog.Dispose();
+                    // Answers whose form never showed don't reach into the next test.
+                    _answers.ForEach(t => t.Dispose());
+                    _answers.Clear();
                 }
             }));
             if (error != null)
@@ -86,6 +104,7 @@ namespace ZvitClientInterface.Tests
         public static void Answer<T>(Action<T> action) where T : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            _answers.Add(timer);
             timer.Tick += (s, e) =>
             {
                 T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
@@ -93,6 +112,7 @@ namespace ZvitClientInterface.Tests
                     return;
                 timer.Stop();
                 timer.Dispose();
+                _answers.Remove(timer);
                 try
                 {
                     action(form);
