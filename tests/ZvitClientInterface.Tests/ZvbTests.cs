@@ -270,5 +270,12 @@ namespace ZvitClientInterface.Tests
                 Assert.Equal(1L, rows.Rows.Cast<DataRow>().Single()["IDORG"]);
             });
         }
+
+        [Fact]
+        public void ReadStayDate_ShiftsTheDayCount()
+        {
+            var rd = new BinaryReader(new MemoryStream(BitConverter.GetBytes(Stay(2025, 3, 1))));
+            Assert.Equal(new DateTime(2025, 3, 1), ZvbRestore.ReadStayDate(rd));
+        }
     }
 }
