@@ -30,7 +30,6 @@ namespace Host
         /// <summary>Number of wait or progress screens shown so far (for a caller that checks them).</summary>
         public int WaitShownCount { get; private set; }
         public string SupportText { get; set; } = "Служба підтримки: тел. 0 800 000 000, support@localhost";
-        public string StatusText => _status.Text;
         public string WaitText => _waitText.Text;
         public bool WaitVisible => _waitCount > 0;
 
