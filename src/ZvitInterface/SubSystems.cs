@@ -4,9 +4,9 @@ namespace ZvitInterface
 {
     /// <summary>
     /// The program's subsystems (modules). Values are single bits so that admin subsystems can be
-    /// combined (SubSysAdmin | SubSysAdminLocalOptions). NONE is the same value as None.
+    /// combined (SubSysAdmin | SubSysAdminLocalOptions); a value prints as its own name (Pay, not
+    /// "NONE, Pay" as a [Flags] enum would). NONE is the same value as None.
     /// </summary>
-    [Flags]
     public enum SubSystems
     {
         None = 0,

@@ -148,6 +148,7 @@ namespace ZvitClientInterface.Tests
 
                 UserConfig.SetModuleMenuImage(SubSystems.Pay, new byte[] { 1, 2, 3 });
                 Assert.Equal(new byte[] { 1, 2, 3 }, UserConfig.GetModuleMenuImage(SubSystems.Pay));
+                Assert.Equal(new[] { "Pay_1.wmf" }, Directory.GetFiles(Path.Combine(Globals.GetSettingsLocalPath(), "menuimg")).Select(Path.GetFileName));
             });
         }
 
