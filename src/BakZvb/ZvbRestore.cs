@@ -582,9 +582,9 @@ namespace ZvitClientInterface.BakZvb
 				return;
 			}
 
-			// Each value record is queued once its type ends. At that point _KrtRk2 still holds
-			// the row key read just before it.
-			if (prevType == eStgTypes.tKRTRKVAL && _CardRestored)
+			// Each value record of a restored card (its form known) is queued once its type ends.
+			// At that point _KrtRk2 still holds the row key read just before it.
+			if (prevType == eStgTypes.tKRTRKVAL && _CardRestored && _FormCode > 0)
 			{
 				RestoreCardVal(true);
 

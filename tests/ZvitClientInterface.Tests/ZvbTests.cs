@@ -261,6 +261,20 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
+        public void ImportZvbFile_ValuesOfACardWithAnUnknownFormAreNotStored()
+        {
+            TestEnv.Run(() =>
+            {
+                AddForms();
+                ZvbWriter w = Card(Firm("87654321", 1), "J0100115", 1, 0, false, (1, 1, "1"));
+                Card(Card(w, "X0000001", 2, 0, false, (1, 1, "x1")), "J0100115", 3, 0, false, (1, 1, "3"));
+                ZvbRestore.ImportZvbFile(w.Save());
+                Assert.Equal(new[] { "1", "3" }, Rows("CARD", "ORGCODE", 2L).SelectMany(c => Rows("CARDVALUE", "CARDCODE", c["CODE"])).Select(v => v["VALUE"]));
+                Assert.Empty(Rows("CARDVALUE", "VALUE", "x1"));
+            });
+        }
+
+        [Fact]
         public void ImportZvbFile_BudgetFileGoesToTheCurrentFirm()
         {
             TestEnv.Run(() =>
