@@ -502,6 +502,7 @@ namespace ZvitClientInterface
                     // One worksheet per dictionary entry, named by its value, with no chunking, so
                     // rows past the sheet limit are truncated.
                     Workbook book = new Workbook();
+                    book.SetCurrentFormat(arg.fileName.EndsWith(".xls") ? WorkbookFormat.Excel97To2003 : WorkbookFormat.Excel2007);
 
                     using (UltraGridExcelExporter exclExp = new UltraGridExcelExporter())
                     {

@@ -818,7 +818,8 @@ namespace ZvitClientInterface.Tests
             message = text;
             using (FileStream fs = File.OpenRead(file))
             {
-                NPOI.SS.UserModel.IWorkbook wb = NPOI.SS.UserModel.WorkbookFactory.Create(fs);
+                // Read as the extension says: an .xlsx reader refuses a BIFF8 file.
+                NPOI.SS.UserModel.IWorkbook wb = file.EndsWith(".xlsx") ? new NPOI.XSSF.UserModel.XSSFWorkbook(fs) : (NPOI.SS.UserModel.IWorkbook)new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
                 return Enumerable.Range(0, wb.NumberOfSheets).Select(i => wb.GetSheetAt(i))
                     .Select(sh => Enumerable.Range(0, sh.LastRowNum + 1).Select(r => sh.GetRow(r)?.Cells.Select(c => sh.SheetName + "|" + c.ToString()).ToArray()).ToArray())
                     .ToList();
