@@ -132,9 +132,9 @@ namespace ZvitClientInterface.Tests
             });
         }
             /// <summary>The text of a PDF (poppler's pdftotext) and its page boxes in points.</summary>
-        private static string PdfText(string file)
+        private static string PdfText(string file, string crop = "")
         {
-            var psi = new ProcessStartInfo("pdftotext", "-layout \"" + file + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+            var psi = new ProcessStartInfo("pdftotext", "-layout " + crop + " \"" + file + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
             using (var p = Process.Start(psi))
                 return p.StandardOutput.ReadToEnd();
         }
@@ -261,15 +261,16 @@ namespace ZvitClientInterface.Tests
             TestEnv.Run(() =>
             {
                 DogPrint._PrinterSettings = null;
-                var text = new RichTextBox { Text = string.Join("\n", Enumerable.Range(1, 90).Select(i => "Рядок протоколу " + i)) };
+                var lines = Enumerable.Range(1, 90).Select(i => "Рядок протоколу " + i).ToList();
+                var text = new RichTextBox { Text = string.Join("\n", lines) };
                 string pdf = PrintedPdf(() => new DogPrint(text, new PrinterSettings { Copies = 2 }).Print());
-                string printed = PdfText(pdf);
                 Assert.Equal(4, PdfPageSizes(pdf).Length);
-                Assert.Equal(2, Regex.Matches(printed, "Рядок протоколу 1\\n").Count);
-                Assert.Equal(2, Regex.Matches(printed, "Рядок протоколу 90\\n").Count);
+                // Each line stands whole above the A4 page's one-inch foot margin (770 pt): the line
+                // that only partly fits at the foot of page 1 starts page 2.
+                Assert.Equal(lines.Concat(lines), PdfText(pdf, "-x 0 -y 0 -W 595 -H 770").Split('\n', '\f').Where(l => l != ""));
 
                 TestEnv.Answer<miveno.Printing.ZPrintDlgForm>(f => f.BtnPrint.PerformClick());
-                printed = PdfText(PrintedPdf(() => new DogPrint().PrintProtocol("Протокол перевірки помилок не знайдено", true)));
+                string printed = PdfText(PrintedPdf(() => new DogPrint().PrintProtocol("Протокол перевірки помилок не знайдено", true)));
                 Assert.Contains("Протокол перевірки помилок не знайдено", printed);
             });
         }

@@ -38,8 +38,9 @@ namespace DMF.Common
 
         /// <summary>
         /// EM_FORMATRANGE: lays the text's characters cpMin..cpMax (-1: to the end) out word-wrapped
-        /// in the box rc (twips) in the text's font, draws them into the device context when asked
-        /// to render, and returns the index of the first character that did not fit. GDI+ on Mono
+        /// in the box rc (twips) in the text's font, whole lines only, draws them into the device
+        /// context when asked to render, and returns the index of the first character that did not
+        /// fit (a line that only partly fits starts the next page). GDI+ on Mono
         /// hands out the Graphics itself as the device context and keeps it locked until
         /// ReleaseHdc: it is unlocked while the text is drawn through a second Graphics over it (not
         /// disposed: it is the caller's), then locked again for the caller's ReleaseHdc.
@@ -54,9 +55,10 @@ namespace DMF.Common
             GraphicsUnit unit = g.PageUnit;
             g.PageUnit = GraphicsUnit.Point;
             RectangleF rc = RectangleF.FromLTRB(range.rcLeft / 20f, range.rcTop / 20f, range.rcRight / 20f, range.rcBottom / 20f);
-            g.MeasureString(text, box.Font, rc.Size, StringFormat.GenericDefault, out int fitted, out int lines);
+            using var format = new StringFormat(StringFormatFlags.LineLimit);
+            g.MeasureString(text, box.Font, rc.Size, format, out int fitted, out int lines);
             if (render)
-                g.DrawString(text.Substring(0, fitted), box.Font, Brushes.Black, rc, StringFormat.GenericDefault);
+                g.DrawString(text.Substring(0, fitted), box.Font, Brushes.Black, rc, format);
             g.PageUnit = unit;
             GdipGetDC(range.hdc, out IntPtr hdc);
             return range.cpMin + fitted;
