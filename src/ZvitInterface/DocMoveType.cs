@@ -9,11 +9,12 @@ namespace ZvitInterface
         Move = 1
     }
 
-    /// <summary>How a document is opened for editing.</summary>
+    /// <summary>How a document is open: not for editing, or for editing (b=1, b=2).</summary>
     public enum DocState
     {
-        SingleEdit = 0,
-        ShareEdit = 1
+        ReadOnly = 0,
+        SingleEdit = 1,
+        ShareEdit = 2
     }
 
     /// <summary>Status of a document card (CARD.STATUS).</summary>

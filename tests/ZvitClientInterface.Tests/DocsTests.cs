@@ -66,6 +66,8 @@ namespace ZvitClientInterface.Tests
 
                     bool asked = false;
                     TestEnv.Answer<MsgBox>(f => { asked = true; f.DialogResult = DialogResult.Cancel; });
+                    Assert.Null(DocOperations.SetDocToSignReestr(10, DocState.ReadOnly, SubSystems.Regform));
+                    Assert.False(asked);
                     Assert.Null(DocOperations.SetDocToSignReestr(10, DocState.SingleEdit, SubSystems.Regform));
                     Assert.True(asked);
                     var signed = DocOperations.PrepareForSignData(11, new ZDocExpItem { FileName = "a.xml", FileBody = new byte[] { 1 } });
