@@ -312,10 +312,14 @@ namespace ZvitClientInterface.Tests
                 TestEnv.Window.CurrentTab = tab;
                 try
                 {
-                    FilterDispatcher.GetFilter("Regform");
+                    var filter = FilterDispatcher.GetFilter("Regform");
+                    Assert.Equal(new[] { "PERDATE", "PERTYPE", "CHARCODE" }, filter.FieldNames);
+                    Assert.Equal("J0200125", filter.GetField("CHARCODE"));
+                    filter.SetField("CHARCODE", "J0100115");
+                    filter.SetField("PERTYPE", "10");
                     FilterDispatcher.ApplyFilter("Regform");
                     Assert.Equal(SubSystems.Regform, TestEnv.Window.CurrentSubSystem());
-                    Assert.Equal(new Dictionary<string, string> { ["PERDATE"] = "01.03.2026", ["CHARCODE"] = "J0200125" }, tab.Applied);
+                    Assert.Equal(new Dictionary<string, string> { ["PERDATE"] = "01.03.2026", ["PERTYPE"] = "10", ["CHARCODE"] = "J0100115" }, tab.Applied);
                 }
                 finally
                 {

@@ -7,8 +7,6 @@ namespace DMF.Document.Script.VB
     {
         private readonly DataSet _DataSet;
         private int _Position;
-        private bool _BOF;
-        private bool _EOF;
 
         /// <summary>Takes the table's data set, or puts the table into a new one.</summary>
         public ZPlusDataSet(DataTable table)
@@ -27,11 +25,13 @@ namespace DMF.Document.Script.VB
             return _DataSet;
         }
 
-        /// <summary>Puts the cursor on the first record; an empty table is at both BOF and EOF.</summary>
+        /// <summary>The record under the cursor.</summary>
+        public DataRow CurrentRow => _DataSet.Tables[0].Rows[_Position];
+
+        /// <summary>Puts the cursor on the first record.</summary>
         public void ReSetBOFAndEOF()
         {
             _Position = 0;
-            _BOF = _EOF = _DataSet.Tables[0].Rows.Count == 0;
         }
     }
 }
