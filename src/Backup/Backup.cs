@@ -2209,7 +2209,7 @@ namespace ZvitClientInterface.Backup
         long unpackSize = archiveCompressor.GetUnpackSize();
         if (unpackSize < 0)
         {
-          testStrResult = string.Join("; ", archiveCompressor.TestResList);
+          testStrResult = string.Join("; ", archiveCompressor.TestResList.Cast<string>());
 
           DMF.Config.Logger.Write(DMF.Config.LogLevel.Error, testStrResult);
 

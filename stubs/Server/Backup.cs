@@ -22,12 +22,17 @@ namespace Server
         {
             AddSchema("CARD", new[] { ("IDREPCODE", typeof(long)), ("MODUSER", typeof(long)), ("CRTUSER", typeof(long)), ("IMPUSER", typeof(long)) });
             AddSchema("ORGADR", new[] { ("CODE", typeof(long)), ("ORG", typeof(long)), ("ADDR", typeof(string)) });
+            // The tree's tables no other service keeps, with the keys and references the restore reads.
+            foreach (string t in new[] { "FJ1201501_TAB1", "FJ1201501_TAB2" })
+                AddSchema(t, new[] { ("CODE", typeof(long)), ("CARDCODE", typeof(long)), ("NAKLCODE", typeof(long)) });
+            AddSchema("ADDRBOOK", new[] { ("CODE", typeof(long)), ("IDORG", typeof(long)) });
+            AddSchema("LOGSEVENT", new[] { ("CODE", typeof(long)), ("IDORG", typeof(long)), ("IDUSER", typeof(long)) });
         }
 
         /// <summary>
         /// The archive: the header with the firm list, then the zip entries "tree", "schema" and either "data" (the
-        /// firms' records, each parent record just before its children, then the payroll part) or, for a full
-        /// backup, "header" first and one entry per table. The store is held for the whole run, so the archive is
+        /// firms' records, each parent record just before its children, then the payroll part; whole tables
+        /// (fullbak) only in a full backup) or, for a full backup, "header" first and one entry per table. The store is held for the whole run, so the archive is
         /// one consistent state; a cancel stops the writing.
         /// </summary>
         public Guid CreateBackupOnServer(long userId, BakFirms firms, IProgressParam progress, string tempDir)
@@ -79,7 +84,7 @@ namespace Server
                 else
                 {
                     zw.AddEntry(new ZipEntry("data") { Zip64 = true });
-                    foreach (TreeNode node in tree.Nodes.Where(n => n.BackTable.Name != "ORG" && Store.Tables.Contains(n.BackTable.Name)))
+                    foreach (TreeNode node in tree.Nodes.Where(n => n.BackTable.Name != "ORG" && !n.BackTable.FullBak && Store.Tables.Contains(n.BackTable.Name)))
                         WriteRecords(zw, node, Rows(node.BackTable.Name), progress);
                     foreach (BakFirm firm in firms)
                         foreach (TreeNode node in tree.Nodes.Where(n => n.BackTable.Name == "ORG"))
@@ -294,8 +299,9 @@ namespace Server
             return row;
         }
 
+        /// <summary>Stores the rows; the answer is the last row stored, the parent of the child records that follow the batch.</summary>
         public DataTable UploadManyRecords(Guid session, DataTable rows, string key, string gen, bool onlyNew, List<string> onlyNewKeys, OnProgressHandler progress) =>
-            Fill(rows.Clone(), rows.Rows.Cast<DataRow>().Select(r => UploadRow(r, key, gen, onlyNew, onlyNewKeys)).ToList());
+            Fill(rows.Clone(), new[] { rows.Rows.Cast<DataRow>().Select(r => UploadRow(r, key, gen, onlyNew, onlyNewKeys)).ToList().Last() });
 
         public DataTable UploadRecord(Guid session, DataTable row, List<IBlobStream> blobs, string key, string gen, bool onlyNew, List<string> onlyNewKeys)
         {

@@ -20,13 +20,24 @@ namespace ZvitClientInterface.Tests
 
         private static IEnumerable<DataRow> Rows(string table, string column, object value) => TestEnv.Server.Rows(table, column, value);
 
-        /// <summary>The sample firm's documents: card 10 with a value, its child card 11 with a journal row and a signature (the
-        /// archive's last record, uploaded in a batch), an address; and a card of firm 2.</summary>
+        /// <summary>The sample firm's documents: two report codes; two addresses, only the second with a phone; two persons, only
+        /// the second with an experience record; a government query; card 10 with a value, a report code and a tax-invoice row
+        /// naming card 11, its child card 11 with a journal row and a signature (the archive's last record, uploaded in a
+        /// batch); and a card of firm 2.</summary>
         private static void AddFirmDocs()
         {
-            AddRow("ORGADR", ("CODE", 5L), ("ORG", 1L), ("ADDR", "Київ, вул. Хрещатик, 1"));
-            AddRow("CARD", ("CODE", 10L), ("ORGCODE", 1L), ("DOCNAME", "Декларація"), ("MODUSER", 1L));
+            AddRow("REPCODE", ("CODE", 1L), ("IDCLASSIF", 1L), ("NUM", "01"), ("NAME", "Доходи"));
+            AddRow("REPCODE", ("CODE", 2L), ("IDCLASSIF", 1L), ("NUM", "02"), ("NAME", "Витрати"));
+            AddRow("ORGADR", ("CODE", 5L), ("ORG", 1L), ("ADDR", "Львів, пл. Ринок, 1"));
+            AddRow("ORGADR", ("CODE", 6L), ("ORG", 1L), ("ADDR", "Одеса, вул. Дерибасівська, 2"));
+            AddRow("ORGADRTEL", ("CODE", 30L), ("ORGADR", 6L), ("TELNUM", "048 700 00 00"));
+            AddRow("PHYSPERSONS", ("CODE", 7L), ("IDORG", 1L), ("NAME", "Коваль"));
+            AddRow("PHYSPERSONS", ("CODE", 8L), ("IDORG", 1L), ("NAME", "Бондар"));
+            AddRow("PHYSPERSONSEXP", ("CODE", 40L), ("PERSCODE", 8L), ("PFUEXPCODE", "ЗП"));
+            AddRow("GOVQRY", ("CODE", 50L), ("IDORG", 1L), ("QRYNUM", "12/3"));
+            AddRow("CARD", ("CODE", 10L), ("ORGCODE", 1L), ("DOCNAME", "Декларація"), ("MODUSER", 1L), ("IDREPCODE", 2L));
             AddRow("CARDVALUE", ("CARDCODE", 10L), ("FIELD", "R01G3"), ("VALUE", "1500"));
+            AddRow("FJ1201501_TAB1", ("CODE", 300L), ("CARDCODE", 10L), ("NAKLCODE", 11L));
             AddRow("CARD", ("CODE", 11L), ("ORGCODE", 1L), ("DOCNAME", "Додаток"), ("IDPARENT", 10L));
             AddRow("CARDJOURNALOPER", ("CODE", 100L), ("CARDCODE", 11L), ("OPERTYPE", (short)1), ("DATAFILE", new byte[] { 1, 2, 3 }));
             AddRow("DOCSIGN", ("CODE", 200L), ("CARDCODE", 11L), ("FILENAME", "sign.p7s"));
@@ -65,14 +76,23 @@ namespace ZvitClientInterface.Tests
             return copy;
         }
 
-        /// <summary>The firm's rows as they hang together: address, parent card with value, child card with journal row and signature.</summary>
+        /// <summary>The firm's rows as they hang together: the phone under its address, the experience under its person, the
+        /// query, the parent card with value, report code and tax-invoice row, the child card with journal row and signature.</summary>
         private static void AssertFirmDocs(long org)
         {
-            Assert.Equal("Київ, вул. Хрещатик, 1", Rows("ORGADR", "ORG", org).Single()["ADDR"]);
+            Assert.Equal(2, Rows("ORGADR", "ORG", org).Count());
+            DataRow odesa = Rows("ORGADR", "ORG", org).Single(r => ((string)r["ADDR"]).StartsWith("Одеса"));
+            Assert.Equal("048 700 00 00", Rows("ORGADRTEL", "ORGADR", odesa["CODE"]).Single()["TELNUM"]);
+            DataRow bondar = Rows("PHYSPERSONS", "IDORG", org).Single(r => (string)r["NAME"] == "Бондар");
+            Assert.Equal("ЗП", Rows("PHYSPERSONSEXP", "PERSCODE", bondar["CODE"]).Single()["PFUEXPCODE"]);
+            Assert.Equal("12/3", Rows("GOVQRY", "IDORG", org).Single()["QRYNUM"]);
             DataRow parent = Rows("CARD", "ORGCODE", org).Single(r => r.IsNull("IDPARENT"));
             DataRow child = Rows("CARD", "ORGCODE", org).Single(r => !r.IsNull("IDPARENT"));
             Assert.Equal("Декларація", parent["DOCNAME"]);
             Assert.Equal(parent["CODE"], child["IDPARENT"]);
+            Assert.Equal(new[] { "01", "02" }, TestEnv.Server.Rows("REPCODE").Select(r => (string)r["NUM"]).OrderBy(n => n));
+            Assert.Equal("02", Rows("REPCODE", "CODE", parent["IDREPCODE"]).Single()["NUM"]);
+            Assert.Equal(child["CODE"], Rows("FJ1201501_TAB1", "CARDCODE", parent["CODE"]).Single()["NAKLCODE"]);
             Assert.Equal("1500", Rows("CARDVALUE", "CARDCODE", parent["CODE"]).Single()["VALUE"]);
             Assert.Equal(new byte[] { 1, 2, 3 }, Rows("CARDJOURNALOPER", "CARDCODE", child["CODE"]).Single()["DATAFILE"]);
             Assert.Equal("sign.p7s", Rows("DOCSIGN", "CARDCODE", child["CODE"]).Single()["FILENAME"]);
@@ -132,11 +152,15 @@ namespace ZvitClientInterface.Tests
             TestEnv.Run(() =>
             {
                 AddFirmDocs();
+                AddRow("HBDEPART", ("CODE", 4L), ("IDORG", 1L), ("NAME", "Бухгалтерія"));
+                AddRow("ZRPVO", ("CODE", 3L), ("IDORG", 1L), ("NAME", "Оклад"));
+                AddRow("ZRPCALCVO", ("CODE", 60L), ("IDPERS", 8L), ("IDVO", 3L), ("SUMMA", 8000.0));
                 BakFirms all = new BakFirms { FullBackup = true };
                 Backup.Backup.CheckLoadFirms(all);
                 string file = CreateBackup(all, ".ZBF");
-                foreach (DataRow r in Rows("CARD", "ORGCODE", 1L).ToList())
+                foreach (DataRow r in Rows("CARD", "ORGCODE", 1L).Concat(Rows("HBDEPART", "IDORG", 1L)).ToList())
                     r.Delete();
+                Rows("ZRPCALCVO", "CODE", 60L).Single()["SUMMA"] = 9500.0;
                 AddRow("ORG", ("CODE", 9L), ("EDRPOU", "11111111"));
 
                 var prm = new Backup.Backup.ThRestoreParams { FileName = file };
@@ -146,6 +170,8 @@ namespace ZvitClientInterface.Tests
                 Assert.Null(TestEnv.Server.Row("ORG", "EDRPOU", "11111111"));
                 AssertFirmDocs(1);
                 Assert.Equal(10L, Rows("CARD", "ORGCODE", 1L).Single(r => r.IsNull("IDPARENT"))["CODE"]);
+                Assert.Equal("Бухгалтерія", Rows("HBDEPART", "IDORG", 1L).Single()["NAME"]);
+                Assert.Equal(8000.0, Rows("ZRPCALCVO", "IDVO", 3L).Single()["SUMMA"]);
             });
         }
 
@@ -301,7 +327,7 @@ namespace ZvitClientInterface.Tests
 
                 Assert.True(Backup.Backup.CheckFreeSpace(Path.GetDirectoryName(file), true));
                 Assert.Null(Backup.Backup.CheckFreeSpaceForRestore(file));
-                Assert.NotNull(Backup.Backup.CheckFreeSpaceForRestore(Damaged(file)));
+                Assert.Equal("Cannot find central directory", Backup.Backup.CheckFreeSpaceForRestore(Damaged(file)));
             });
         }
 

@@ -6,13 +6,16 @@ namespace ZvitInterface.Backup
     /// The table tree of a firm backup (ZBK/ZBF), parsed from its XML (layout in TreeNode).
     /// GetCfgData gives the tree of this program version: the tables a backup holds, each under
     /// the table it refers to, so parents are restored before and cleared after their children.
+    /// The payroll tables (HBDEPART, ZRP*) are whole-table (fullbak): a full backup restores them
+    /// (ZRP* in its second pass), a firm backup carries them in its payroll part (PayBackTree).
     /// </summary>
     public class BackTree : TreeNode
     {
         private const string CfgXml =
 @"<tree>
   <table name='CLASSIF' key='CODE' gen='GEN_CLASSIF_ID' fullbak='1'/>
-  <table name='REPCODE' key='CODE' gen='GEN_REPCODE_ID'/>
+  <table name='REPCODE' key='CODE' gen='GEN_REPCODE_ID' onlynew='1' onlynewkeys='IDCLASSIF,NUM'/>
+  <table name='HBDEPART' key='CODE' gen='GEN_HBDEPART_ID' fullbak='1'/>
   <table name='ORG' key='CODE' gen='GEN_ORG_ID'>
     <table name='ORGADR' key='CODE' gen='GEN_ORGADR_ID'><ref table='ORG' field='CODE' src='ORG'/>
       <table name='ORGADRTEL' key='CODE' gen='GEN_ORGADRTEL_ID'><ref table='ORGADR' field='CODE' src='ORGADR'/></table>
@@ -44,6 +47,12 @@ namespace ZvitInterface.Backup
       <table name='FJ1201501_TAB2' key='CODE' gen='GEN_FJ1201501_TAB2_ID'><ref table='CARD' field='CODE' src='CARDCODE'/></table>
     </table>
   </table>
+  <table name='ZRPVO' key='CODE' gen='GEN_ZRPVO_ID' fullbak='1'/>
+  <table name='ZRPHBSPSOST' key='CODE' gen='GEN_ZRPHBSPSOST_ID' fullbak='1'/>
+  <table name='ZRPREPCFG' key='CODE' gen='GEN_ZRPREPCFG_ID' fullbak='1'/>
+  <table name='ZRPBOARD' key='CODE' gen='GEN_ZRPBOARD_ID' fullbak='1'/>
+  <table name='ZRPCALCVO' key='CODE' gen='GEN_ZRPCALCVO_ID' fullbak='1'/>
+  <table name='ZRPLICHISTORY' key='CODE' gen='GEN_ZRPLICHISTORY_ID' fullbak='1'/>
 </tree>";
 
         public BackTree(byte[] data)
