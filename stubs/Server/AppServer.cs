@@ -79,9 +79,13 @@ namespace Server
             return row;
         }
 
-        /// <summary>A new key for a table: one more than the largest.</summary>
+        private readonly Dictionary<string, long> _lastKeys = new Dictionary<string, long>();
+
+        /// <summary>A new key for a table, as a generator gives it: past the largest key and past every key given before, so
+        /// the keys of deleted rows are not given again.</summary>
         public long NewKey(string table, string column = "CODE") =>
-            Rows(table).Where(r => !r.IsNull(column)).Select(r => Convert.ToInt64(r[column])).DefaultIfEmpty(0).Max() + 1;
+            _lastKeys[table] = Math.Max(_lastKeys.TryGetValue(table, out long last) ? last : 0,
+                Rows(table).Where(r => !r.IsNull(column)).Select(r => Convert.ToInt64(r[column])).DefaultIfEmpty(0).Max()) + 1;
 
         public string Setting(string name) => (string)Row("GCFG", "NAME", name)?["VALUE"];
 
