@@ -146,6 +146,9 @@ namespace ZvitClientInterface.Tests
                 Assert.True(UserConfig.TryOpenNaklConfigurationSectionFile(Path.Combine(Globals.GetSettingsLocalPath(), ss + "N.config"), out var back));
                 Assert.Equal("1", back["X"]);
 
+                // With no file of its own, a module's menu image comes from the server.
+                TestEnv.Server.Store.Tables["REPIMAGE"].Rows.Add((int)SubSystems.Pay, new byte[] { 7, 8 });
+                Assert.Equal(new byte[] { 7, 8 }, UserConfig.GetModuleMenuImage(SubSystems.Pay));
                 UserConfig.SetModuleMenuImage(SubSystems.Pay, new byte[] { 1, 2, 3 });
                 Assert.Equal(new byte[] { 1, 2, 3 }, UserConfig.GetModuleMenuImage(SubSystems.Pay));
             });
