@@ -280,13 +280,12 @@ namespace ZvitClientInterface.Tests
             {
                 DogPrint._PrinterSettings = null;
                 string dir = TestEnv.TempDir("kvt");
-                var journal = TestEnv.Server.Store.Tables["CARDJOURNALOPER"];
-                void Entry(long code, DocSendStt status, string text)
+                void Entry(long code, DocSendStt status, string text, string journal = "CARDJOURNALOPER", long card = 9001)
                 {
                     string proto = Path.Combine(dir, code + ".txt");
                     File.WriteAllText(proto, text);
                     var block = new System.Xml.Linq.XElement("OPBLOCK", new System.Xml.Linq.XAttribute("PROTOPATH", proto));
-                    journal.Rows.Add(code, 9001L, (short)status, "doc.xml", Encoding.UTF8.GetBytes(block.ToString()));
+                    TestEnv.Server.Store.Tables[journal].Rows.Add(code, card, (short)status, "doc.xml", Encoding.UTF8.GetBytes(block.ToString()));
                 }
                 Entry(1, DocSendStt.GOVFirstKvt, "Квитанція №1 документ прийнято");
                 Entry(2, DocSendStt.GOVMsg, "Повідомлення податкової");
@@ -303,6 +302,12 @@ namespace ZvitClientInterface.Tests
                 printed = PdfText(PrintedPdf(() => new DogPrint().PrintOtherDocInfo(true, 9001, PrintDocAddInfo.GovMessages)));
                 Assert.Contains("Повідомлення податкової", printed);
                 Assert.DoesNotContain("Квитанція", printed);
+
+                // An archived document's receipts come from the archive that holds it.
+                TestEnv.Server.Store.Tables["ARCHCARD"].Rows.Add(9002L, 101L, "archive/2023");
+                Entry(6, DocSendStt.GOVFirstKvt, "Квитанція №1 архівного документа", "ARCHJOURNALOPER", 9002);
+                printed = PdfText(PrintedPdf(() => new DogPrint().PrintOtherDocInfo(false, 9002, PrintDocAddInfo.Receipts, true)));
+                Assert.Contains("Квитанція №1 архівного документа", printed);
             });
         }
     }
