@@ -118,7 +118,13 @@ namespace Host
         public PopupControlContainerTool GetPopupControlContainerToolByName(string itemName) => GetMenuItemByName(itemName) as PopupControlContainerTool;
         public void SetMenuItemCaption(string itemName, string caption) => GetMenuItemByName(itemName).SharedProps.Caption = caption;
 
-        public T CreateForm<T>(params object[] args) where T : Form => (T)Activator.CreateInstance(typeof(T), args);
+        /// <summary>Makes the form on the window's thread with its window handle, so a worker can reach it through Invoke.</summary>
+        public T CreateForm<T>(params object[] args) where T : Form
+        {
+            T form = null;
+            OnUi(() => (form = (T)Activator.CreateInstance(typeof(T), args)).Handle.ToInt64());
+            return form;
+        }
         public DialogResult SafeShowDialog(Form form)
         {
             if (InvokeRequired) return (DialogResult)Invoke(new Func<DialogResult>(() => form.ShowDialog(this)));
@@ -138,12 +144,7 @@ namespace Host
         /// <summary>What the library asked of the window that a caller may check.</summary>
         public readonly List<string> Calls = new List<string>();
         public void RaiseLoadPatches() => Calls.Add(nameof(RaiseLoadPatches));
-        public void InitUpdatePatchForm(FormNewPatchesList _FrmPatches)
-        {
-            Calls.Add(nameof(InitUpdatePatchForm));
-            // The patch timer refreshes the form through its Invoke: its window is made on the window's thread.
-            OnUi(() => _FrmPatches.Handle.ToInt64());
-        }
+        public void InitUpdatePatchForm(FormNewPatchesList _FrmPatches) => Calls.Add(nameof(InitUpdatePatchForm));
         public void RefreshView(bool onlyCurrent) => Calls.Add(nameof(RefreshView));
         public void ResetMailMsgCtrl(bool reloadData, bool reloadOnlyExist = false, bool checkOnlyExistsNews = false) => Calls.Add(nameof(ResetMailMsgCtrl));
         public void SetStatusText(string text) => OnUi(() => _status.Text = text);

@@ -136,6 +136,38 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
+        public void APatchThatAppearsOnALaterTickShowsItsNotice()
+        {
+            TestEnv.Run(() =>
+            {
+                UserConfig.GetConfig("OSDay").Remove(Globals.CurrentFirmEDRPOU);
+                FieldInfo instance = typeof(UpdaterTimer).GetField("_UpdaterInstance", BindingFlags.Static | BindingFlags.NonPublic);
+                instance.SetValue(null, null);
+                TestEnv.Window.Calls.Clear();
+                UpdaterTimer.InitCheckRuntimeTimer();
+                object updater = instance.GetValue(null);
+                try
+                {
+                    // The first tick sends the day statistics and finds no patch; the lock is free when the tick has ended.
+                    Assert.True(TestEnv.PumpUntil(() => TestEnv.Server.Rows("OSDAYSTAT").Any(), 20000));
+                    lock (updater) { }
+                    TestEnv.Server.Store.Tables["PATCH"].Rows.Add("ZVIT_PATCH_003", 0, 0);
+                    bool shown = false;
+                    TestEnv.Answer<FormNewPatchesList>(f => { shown = true; f.Close(); });
+                    // The next tick comes at once instead of five minutes later.
+                    ((System.Timers.Timer)Field(updater, "_Timer")).Interval = 100;
+
+                    Assert.True(TestEnv.PumpUntil(() => TestEnv.Window.Calls.Contains("RefreshView"), 20000));
+                    Assert.True(shown);
+                }
+                finally
+                {
+                    UpdaterTimer.StopCheckForNewPatches();
+                }
+            });
+        }
+
+        [Fact]
         public void NewPatchesAreShownAndTheDayStatisticsSent()
         {
             TestEnv.Run(() =>
