@@ -32,8 +32,8 @@ namespace Server
         /// <summary>
         /// The archive: the header with the firm list, then the zip entries "tree", "schema" and either "data" (the
         /// firms' records, each parent record just before its children, then the payroll part; whole tables
-        /// (fullbak) only in a full backup) or, for a full backup, "header" first and one entry per table. The store is held for the whole run, so the archive is
-        /// one consistent state; a cancel stops the writing.
+        /// (fullbak) only in a full backup) or, for a full backup, "header" first and one entry per table. The store
+        /// is held for the whole run, so the archive is one consistent state; a cancel stops the writing.
         /// </summary>
         public Guid CreateBackupOnServer(long userId, BakFirms firms, IProgressParam progress, string tempDir)
         {
