@@ -176,12 +176,12 @@ namespace ZvitClientInterface.Tests
                     var lw = Field<Infragistics.Win.UltraWinListView.UltraListView>(f, "lwDB");
                     lw.Items[1].Activate();
                     Field<CheckBox>(f, "cbSaveGUID").Checked = true;
-                    Click(f, "btOK");
+                    TestEnv.ClickCentre(Field<Control>(f, "btOK"));
                 });
                 Assert.True(FormSelectObjFactory.SelectObjFactory(bases, out bool save, out Guid guid));
                 Assert.True(save);
                 Assert.Equal(g2, guid);
-                TestEnv.Answer<FormSelectObjFactory>(f => Click(f, "btCancel"));
+                TestEnv.Answer<FormSelectObjFactory>(f => TestEnv.ClickCentre(Field<Control>(f, "btCancel")));
                 Assert.False(FormSelectObjFactory.SelectObjFactory(bases, out save, out guid));
                 Assert.Equal(Guid.Empty, guid);
                 Assert.False(FormSelectObjFactory.SelectObjFactory(new Dictionary<Guid, string>(), out save, out guid));

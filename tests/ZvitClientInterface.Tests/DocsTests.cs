@@ -130,7 +130,7 @@ namespace ZvitClientInterface.Tests
                 {
                     Field<Infragistics.Win.UltraWinEditors.UltraOptionSet>(f, "uosPackType").CheckedIndex = 1;
                     active = Convert.ToInt64(Field<UltraGrid>(f, "ugPackets").ActiveRow.Cells["CODE"].Value);
-                    Click(f, "btnOK");
+                    TestEnv.ClickCentre(Field<Control>(f, "btnOK"));
                 });
                 Assert.True(FormPacketsList.CallFormPacketsList(102, 0, 1, Q1, EPeriodType.Quarter, out card, out form, dpaInsp: "2651"));
                 Assert.Equal(12, active);

@@ -270,7 +270,7 @@ namespace ZvitClientInterface.Tests
                     FormGridSearch s = Application.OpenForms.OfType<FormGridSearch>().Single();
                     SimpleButton find = Field<SimpleButton>(s, "btnFind");
                     List<string> found = new List<string>();
-                    Action next = () => { find.PerformClick(); found.Add(g.ActiveCell.Row.Index + ":" + g.ActiveCell.Column.Key); };
+                    Action next = () => { TestEnv.ClickCentre(find); found.Add(g.ActiveCell.Row.Index + ":" + g.ActiveCell.Column.Key); };
                     s.SearchText = "акт";
                     next(); next(); next(); next();
                     Assert.Equal(new[] { "0:NAME", "0:NOTE", "1:NAME", "2:NAME" }, found);
@@ -325,7 +325,7 @@ namespace ZvitClientInterface.Tests
                         ug.Rows.Single(r => (string)r.Cells["Key"].Value == "SUM").Activate();
                         Tool(f, "ButtonToolUp");
                         f.HideEmptyColumns = true;
-                        Field<SimpleButton>(f, "ubtOK").PerformClick();
+                        TestEnv.ClickCentre(Field<SimpleButton>(f, "ubtOK"));
                     });
                     Assert.Equal(DialogResult.OK, gc.Show());
                     Assert.True(b.Columns["DT"].Hidden);
@@ -340,7 +340,7 @@ namespace ZvitClientInterface.Tests
                         Tool(f, "ButtonToolDown");
                         Assert.True(b.Columns["FLAG"].Hidden);
                         f.HideEmptyColumns = false;
-                        Call(Field<SimpleButton>(f, "ubtCancel"), "OnClick", EventArgs.Empty);
+                        TestEnv.ClickCentre(Field<SimpleButton>(f, "ubtCancel"));
                     });
                     Assert.Equal(DialogResult.Cancel, gc.Show());
                     Assert.True(gc.HideEmptyColumns);

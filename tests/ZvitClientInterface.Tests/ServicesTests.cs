@@ -164,7 +164,7 @@ namespace ZvitClientInterface.Tests
                 {
                     yesHidden = !((Control)Field(f, "ultraBtYes")).Visible;
                     ((UltraCheckEditor)Field(f, "uCheckEditorShow")).Checked = true;
-                    ((Button)Field(f, "ultraBtNo")).PerformClick();
+                    TestEnv.ClickCentre((Control)Field(f, "ultraBtNo"));
                 });
                 Assert.True(RunPatchTimer() && yesHidden);
                 Assert.False(Globals.HasUpdaterTimer);

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -86,7 +87,8 @@ namespace ZvitClientInterface.Tests
                 }
                 catch (Exception e)
                 {
-                    error = e;
+                    // A failing answer is the cause of what failed after it.
+                    error = _answerError ?? e;
                 }
                 finally
                 {
@@ -137,6 +139,23 @@ namespace ZvitClientInterface.Tests
                 Thread.Sleep(10);
             }
             return done();
+        }
+
+        /// <summary>
+        /// A mouse click on the control's centre, as a user makes it: the point must lie in its form's client area
+        /// and reach the control down through the visible controls at that point.
+        /// </summary>
+        public static void ClickCentre(Control c)
+        {
+            Form form = c.FindForm();
+            Point screen = c.PointToScreen(new Point(c.Width / 2, c.Height / 2));
+            Point p = form.PointToClient(screen);
+            Xunit.Assert.True(form.ClientRectangle.Contains(p), c.Name + " at " + p + " is outside " + form.ClientRectangle);
+            Control hit = form;
+            for (Control child; (child = hit.GetChildAtPoint(hit.PointToClient(screen), GetChildAtPointSkip.Invisible)) != null; )
+                hit = child;
+            Xunit.Assert.Same(c, hit);
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
         }
 
         public static string TempDir(string name)

@@ -14,6 +14,13 @@ namespace Infragistics.Win.Misc
 
         /// <summary>The area that holds the panel's child controls.</summary>
         public Panel ClientArea { get; }
+
+        /// <summary>The area takes the new size at once (also while layout is suspended), before children are anchored in it.</summary>
+        protected override void OnClientSizeChanged(System.EventArgs e)
+        {
+            ClientArea.Size = ClientSize;
+            base.OnClientSizeChanged(e);
+        }
     }
 
     public class UltraGroupBox : GroupBox, ISupportInitialize
