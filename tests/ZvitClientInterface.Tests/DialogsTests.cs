@@ -104,8 +104,13 @@ namespace ZvitClientInterface.Tests
                 TestEnv.Answer<FormSaveChangesDecision>(f =>
                 {
                     Assert.Equal("Закриття", f.Text);
-                    Field<CheckBox>(f, "checkEdit1").Checked = true;
-                    Click(f, "ultraBtNo");
+                    // The whole wrapped question shows above the check box.
+                    Label question = Field<Label>(f, "labelControl1");
+                    CheckBox box = Field<CheckBox>(f, "checkEdit1");
+                    Size text = TextRenderer.MeasureText(question.Text, question.Font, new Size(question.Width, 0), TextFormatFlags.WordBreak);
+                    Assert.True(question.Height >= text.Height + question.Padding.Vertical && question.Bottom <= box.Top, question.Bounds + " over " + box.Bounds);
+                    box.Checked = true;
+                    TestEnv.ClickCentre(Field<Control>(f, "ultraBtNo"));
                 });
                 Assert.Equal(DialogResult.No, FormSaveChangesDecision.ShowDecision(TestEnv.Window, "Закриття", out bool all));
                 Assert.True(all);

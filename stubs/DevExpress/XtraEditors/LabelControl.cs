@@ -1,5 +1,6 @@
 // Stands in for DevExpress.XtraEditors.LabelControl: a WinForms Label that honours the text options and <href=...> links.
 using System;
+using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DevExpress.Utils;
@@ -30,13 +31,24 @@ namespace DevExpress.XtraEditors
 
         public event HyperlinkClickEventHandler HyperlinkClick;
 
+        private string ShownText { get { return AllowHtmlString ? Regex.Replace(Text, "<[^>]*>", "") : Text; } }
+
+        /// <summary>With AutoSizeMode.Vertical the height is the text's, wrapped at the width, plus the padding (also when docked).</summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            if (AutoSizeMode == LabelAutoSizeMode.Vertical)
+                height = TextRenderer.MeasureText(ShownText, Font, new Size(width - Padding.Horizontal, 0), TextFormatFlags.WordBreak).Height + Padding.Vertical;
+            base.SetBoundsCore(x, y, width, height, specified);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             TextFormatFlags flags = Appearance.TextOptions.GetFlags();
             if (AutoSizeMode == LabelAutoSizeMode.Vertical)
                 flags |= TextFormatFlags.WordBreak;
-            string text = AllowHtmlString ? Regex.Replace(Text, "<[^>]*>", "") : Text;
-            TextRenderer.DrawText(e.Graphics, text, Font, ClientRectangle, ForeColor, flags);
+            Rectangle r = ClientRectangle;
+            r = new Rectangle(r.X + Padding.Left, r.Y + Padding.Top, r.Width - Padding.Horizontal, r.Height - Padding.Vertical);
+            TextRenderer.DrawText(e.Graphics, ShownText, Font, r, ForeColor, flags);
         }
 
         protected override void OnClick(EventArgs e)
