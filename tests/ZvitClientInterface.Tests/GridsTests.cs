@@ -421,11 +421,12 @@ namespace ZvitClientInterface.Tests
                 using (Shown(Docs(), out UltraGrid g))
                 {
                     g.ActiveRow = g.Rows[2];
+                    // The rows each viewer shows on screen.
                     int rows = -1, active = -1;
                     Action<FormZBase> look = f =>
                     {
                         UltraGrid v = f.Controls.OfType<UltraGrid>().Single();
-                        rows = v.Rows.Count;
+                        rows = v.ActiveRowScrollRegion.VisibleRows.Count;
                         active = v.ActiveRow?.Index ?? -1;
                         f.Close();
                     };
@@ -438,7 +439,7 @@ namespace ZvitClientInterface.Tests
                     TestEnv.Answer<FormZBase>(f =>
                     {
                         UltraGrid v = f.Controls.OfType<UltraGrid>().Single();
-                        rows = v.Rows.Count;
+                        rows = v.ActiveRowScrollRegion.VisibleRows.Count;
                         Assert.Equal("System.Double", v.Rows[2].Cells["DataType"].Value);
                         f.Close();
                     });

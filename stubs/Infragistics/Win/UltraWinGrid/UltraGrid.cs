@@ -104,6 +104,8 @@ namespace Infragistics.Win.UltraWinGrid
             Controls.Add(_VScroll);
         }
 
+        protected override Size DefaultSize { get { return new Size(550, 150); } }
+
         internal int DataVersion { get; private set; }
         internal int FilterVersion { get; private set; }
         internal UIElement MainElement { get; private set; }
