@@ -129,7 +129,11 @@ namespace ZvitClientInterface.Tests
                 TestEnv.Answer<FormPacketsList>(f =>
                 {
                     Field<Infragistics.Win.UltraWinEditors.UltraOptionSet>(f, "uosPackType").CheckedIndex = 1;
-                    active = Convert.ToInt64(Field<UltraGrid>(f, "ugPackets").ActiveRow.Cells["CODE"].Value);
+                    UltraGrid packets = Field<UltraGrid>(f, "ugPackets");
+                    active = Convert.ToInt64(packets.ActiveRow.Cells["CODE"].Value);
+                    // The columns share the grid's whole width (up to its scroll bar).
+                    Assert.Equal(packets.ClientSize.Width - packets.Controls.OfType<ScrollBar>().Single().Width,
+                        TestEnv.Drawn(packets).OfType<HeaderUIElement>().Max(h => h.Rect.Right));
                     TestEnv.ClickCentre(Field<Control>(f, "btnOK"));
                 });
                 Assert.True(FormPacketsList.CallFormPacketsList(102, 0, 1, Q1, EPeriodType.Quarter, out card, out form, dpaInsp: "2651"));

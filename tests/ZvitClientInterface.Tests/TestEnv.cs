@@ -158,6 +158,21 @@ namespace ZvitClientInterface.Tests
             typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
         }
 
+        /// <summary>The elements the grid draws when it is painted now.</summary>
+        public static System.Collections.Generic.List<Infragistics.Win.UIElement> Drawn(Infragistics.Win.UltraWinGrid.UltraGrid grid)
+        {
+            grid.Refresh();
+            Application.DoEvents();
+            var all = new System.Collections.Generic.List<Infragistics.Win.UIElement>();
+            void Walk(Infragistics.Win.UIElement e)
+            {
+                all.Add(e);
+                e.ChildElements.ForEach(Walk);
+            }
+            Walk(grid.DisplayLayout.UIElement);
+            return all;
+        }
+
         public static string TempDir(string name)
         {
             string dir = Path.Combine(Path.GetTempPath(), "zvit-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));

@@ -66,8 +66,12 @@ namespace ZvitClientInterface.Tests
                         grid.Rows[1].Cells["Text"].Value);
                     TestEnv.Answer<FormSelectToken>(d =>
                     {
-                        grid.Rows[1].Activate();
-                        Field<Button>(d, "btnOk").PerformClick();
+                        // Each carrier's row is as tall as its lines; a click in the second row chooses it.
+                        var rows = TestEnv.Drawn(grid).OfType<RowUIElement>().Select(e => e.Rect).ToList();
+                        Assert.True(rows[0].Height >= 5 * grid.Font.Height && rows[1].Top >= rows[0].Bottom, rows[0] + " " + rows[1]);
+                        typeof(UltraGrid).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, rows[1].X + 20, rows[1].Bottom - 3, 0) });
+                        TestEnv.ClickCentre(Field<Button>(d, "btnOk"));
                     });
                     Assert.Equal(DialogResult.OK, f.ShowDialog());
                     Assert.Equal("D2", f.Selected.Value.TokenSerialNumber);

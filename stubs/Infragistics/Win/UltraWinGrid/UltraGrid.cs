@@ -650,6 +650,16 @@ namespace Infragistics.Win.UltraWinGrid
 
         private int RowHeight { get { return Font.Height + 6; } }
 
+        /// <summary>With CellMultiLine and RowSizing.AutoFree a data row is as tall as its tallest cell's wrapped text.</summary>
+        private int RowHeightOf(UltraGridRow row)
+        {
+            UltraGridOverride o = DisplayLayout.Override;
+            if (o.CellMultiLine != DefaultableBoolean.True || o.RowSizing != RowSizing.AutoFree || !row.IsDataRow)
+                return RowHeight;
+            return VisibleColumns(row.Band).Select(c => TextRenderer.MeasureText(row.Cells[c].Text, Font,
+                new Size(_ColumnRects.TryGetValue(c, out Rectangle r) ? r.Width : c.Width, 0), TextFormatFlags.WordBreak).Height + 6).Concat(new[] { RowHeight }).Max();
+        }
+
         private bool ShowFilterRow
         {
             get { return !Rows.FilterRow.Hidden; }
@@ -696,10 +706,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal List<UltraGridRow> RowsOnScreen()
         {
-            List<UltraGridRow> rows = NavigableRows();
-            int first = ShowFilterRow ? 2 : 1;
-            int count = Math.Max(0, ClientSize.Height / RowHeight - first);
-            return rows.Skip(_TopRow).Take(count).ToList();
+            int y = (ShowFilterRow ? 2 : 1) * RowHeight;
+            return NavigableRows().Skip(_TopRow).TakeWhile(r => (y += RowHeightOf(r)) <= ClientSize.Height).ToList();
         }
 
         internal void ScrollIntoView(UltraGridRow row)
@@ -711,11 +719,16 @@ namespace Infragistics.Win.UltraWinGrid
             int i = rows.IndexOf(row);
             if (i < 0)
                 return;
-            int count = Math.Max(1, ClientSize.Height / RowHeight - (ShowFilterRow ? 2 : 1));
             if (i < _TopRow)
                 _TopRow = i;
-            else if (i >= _TopRow + count)
-                _TopRow = i - count + 1;
+            else
+            {
+                // The row becomes the last one shown, unless it already shows.
+                int room = ClientSize.Height - (ShowFilterRow ? 2 : 1) * RowHeight - RowHeightOf(row), top = i;
+                while (top > _TopRow && (room -= RowHeightOf(rows[top - 1])) >= 0)
+                    top--;
+                _TopRow = top;
+            }
             Invalidate();
         }
 
@@ -728,12 +741,13 @@ namespace Infragistics.Win.UltraWinGrid
                 y = RowHeight;
             else
             {
-                int i = RowsOnScreen().IndexOf(cell.Row);
+                List<UltraGridRow> shown = RowsOnScreen();
+                int i = shown.IndexOf(cell.Row);
                 if (i < 0)
                     return Rectangle.Empty;
-                y = (i + (ShowFilterRow ? 2 : 1)) * RowHeight;
+                y = (ShowFilterRow ? 2 : 1) * RowHeight + shown.Take(i).Sum(RowHeightOf);
             }
-            return new Rectangle(col.X, y, col.Width, RowHeight);
+            return new Rectangle(col.X, y, col.Width, RowHeightOf(cell.Row));
         }
 
         protected override void OnPaint(PaintEventArgs pe)
@@ -751,17 +765,24 @@ namespace Infragistics.Win.UltraWinGrid
             data.Add(region);
 
             _ColumnRects.Clear();
-            int x = 0;
-            foreach (UltraGridColumn col in VisibleColumns(Band0))
+            List<UltraGridColumn> cols = VisibleColumns(Band0);
+            int x = 0, total = cols.Sum(c => c.Width);
+            foreach (UltraGridColumn col in cols)
             {
-                Rectangle r = new Rectangle(x, 0, col.Width, h);
+                // AutoFitStyle: the columns share the width in proportion, or the last one takes what is left.
+                int w = col.Width;
+                if (DisplayLayout.AutoFitStyle == AutoFitStyle.ResizeAllColumns)
+                    w = col == cols[cols.Count - 1] ? width - x : col.Width * width / Math.Max(1, total);
+                else if (DisplayLayout.AutoFitStyle == AutoFitStyle.ExtendLastColumn && col == cols[cols.Count - 1])
+                    w = Math.Max(w, width - x);
+                Rectangle r = new Rectangle(x, 0, w, h);
                 _ColumnRects[col] = r;
                 HeaderUIElement he = new HeaderUIElement(this, r, col);
                 data.Add(he);
                 Appearance ha = new Appearance { BackColor = SystemColors.Control };
                 string arrow = col.SortIndicator == SortIndicator.Ascending ? " ▲" : col.SortIndicator == SortIndicator.Descending ? " ▼" : "";
                 he.Draw(g, filter, ha, col.Header.Caption + arrow);
-                x += col.Width;
+                x += w;
             }
             int y = h;
             if (ShowFilterRow)
@@ -785,14 +806,14 @@ namespace Infragistics.Win.UltraWinGrid
             foreach (UltraGridRow row in _Displayed)
             {
                 DrawRow(g, filter, region, row, y, width);
-                y += h;
+                y += RowHeightOf(row);
             }
             MainElement = main;
         }
 
         private void DrawRow(Graphics g, IUIElementDrawFilter filter, UIElement parent, UltraGridRow row, int y, int width)
         {
-            int h = RowHeight;
+            int h = RowHeightOf(row);
             int indent = 0;
             for (UltraGridRow p = row.ParentRow; p != null; p = p.ParentRow)
                 indent += 16;
@@ -827,7 +848,7 @@ namespace Infragistics.Win.UltraWinGrid
                     text = Convert.ToBoolean(cell.Value) ? "☑" : "☐";
                 if (row.IsFilterRow && text.Length > 0)
                     text = "[" + ((UltraGridFilterCell)cell).FilterOperatorText() + "] " + text;
-                ce.Draw(g, filter, ca, text);
+                ce.Draw(g, filter, ca, text, o.CellMultiLine == DefaultableBoolean.True);
             }
         }
 
@@ -858,19 +879,16 @@ namespace Infragistics.Win.UltraWinGrid
                 header = col;
                 return null;
             }
-            if (ShowFilterRow)
+            if (ShowFilterRow && index == 1)
             {
-                if (index == 1)
-                {
-                    row = Rows.FilterRow;
-                    return col != null ? row.Cells[col] : null;
-                }
-                index--;
+                row = Rows.FilterRow;
+                return col != null ? row.Cells[col] : null;
             }
-            index--;
-            if (index >= _Displayed.Count)
+            // The data rows below, each as tall as it is drawn.
+            int y = (ShowFilterRow ? 2 : 1) * h;
+            row = _Displayed.FirstOrDefault(r => (y += RowHeightOf(r)) > p.Y);
+            if (row == null)
                 return null;
-            row = _Displayed[index];
             return col != null && row.Cells != null && row.Band == col.Band ? row.Cells[col] : null;
         }
 
