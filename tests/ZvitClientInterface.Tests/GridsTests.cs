@@ -167,6 +167,7 @@ namespace ZvitClientInterface.Tests
                     b.Columns["NAME"].Header.VisiblePosition = 0;
                     b.Columns["ID"].Header.VisiblePosition = 1;
                     b.Columns["DT"].SortIndicator = SortIndicator.Descending;
+                    b.SortedColumns.Add(b.Columns["FLAG"], false, true);
                     gc.SaveView();
                     Assert.True(gc.IsCommonParamsSaved);
                 }
@@ -179,6 +180,8 @@ namespace ZvitClientInterface.Tests
                     Assert.Equal(0, b.Columns["NAME"].Header.VisiblePosition);
                     Assert.Equal(SortIndicator.Descending, b.Columns["DT"].SortIndicator);
                     Assert.True(b.Columns["FLAG"].Hidden);
+                    // Grouped by FLAG (its groups in order), by date descending within a group.
+                    Assert.Equal(new[] { "Рахунок акт", "Анульований", "Накладна", "Акт" }, Names(g));
                 }
                 Assert.Contains("name=\"FLAG\" excluded=\"False\"", File.ReadAllText(file));
                 File.Delete(file);

@@ -533,6 +533,12 @@ namespace Infragistics.Win.UltraWinGrid
         public int Add(UltraGridColumn column, bool descending, bool groupBy)
         {
             Entry e = _Entries.Find(x => x.Column == column);
+            // A sort column that becomes a group-by column moves up among the group-by columns, which come first.
+            if (e != null && groupBy && !e.GroupBy)
+            {
+                _Entries.Remove(e);
+                e = null;
+            }
             if (e == null)
             {
                 e = new Entry { Column = column };
