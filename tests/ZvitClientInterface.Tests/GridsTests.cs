@@ -227,6 +227,29 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
+        public void DateColumnFilterMenuOffersTheProgramsDateFiltersAndAppliesTheChosenOne()
+        {
+            TestEnv.Run(() =>
+            {
+                DataTable t = Docs();
+                t.Rows[1]["DT"] = DateTime.Today.AddHours(9);
+                using (Shown(t, out UltraGrid g))
+                {
+                    new GridController(g).FilterOn();
+                    g.Rows.FilterRow.Cells["DT"].Activate();
+                    g.PerformAction(UltraGridAction.EnterEditMode);
+                    ComboBox menu = g.Controls.OfType<ComboBox>().Single();
+                    List<string> items = menu.Items.Cast<object>().Select(menu.GetItemText).ToList();
+                    Assert.Contains("За поточний місяць", items);
+                    Assert.DoesNotContain("За поточний рік", items);
+                    menu.SelectedIndex = items.IndexOf("За сьогоднішній день");
+                    Call(menu, "OnSelectionChangeCommitted", EventArgs.Empty);
+                    Assert.Equal(new[] { "Рахунок акт" }, Names(g));
+                }
+            });
+        }
+
+        [Fact]
         public void FilterRowEnabledKeepsParentsWhoseChildRowsMatch()
         {
             TestEnv.Run(() =>

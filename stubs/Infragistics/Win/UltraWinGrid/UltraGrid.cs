@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Infragistics.Win.SupportDialogs.FilterUIProvider;
 
 namespace Infragistics.Win.UltraWinGrid
 {
@@ -491,9 +492,10 @@ namespace Infragistics.Win.UltraWinGrid
             if (rect.IsEmpty)
                 return false;
             Control editor;
-            if (cell is UltraGridFilterCell)
+            if (cell is UltraGridFilterCell fc)
             {
-                editor = FilterDropDown(cell.Column);
+                editor = cell.Column.FilterOperandStyle == FilterOperandStyle.FilterUIProvider && DisplayLayout.Override.FilterUIProvider is UltraGridFilterUIProvider provider
+                    ? ProviderDropDown(provider, fc) : FilterDropDown(cell.Column);
                 editor.Text = cell.Text;
             }
             else if (cell.Column.ValueList is ValueList vl)
@@ -556,6 +558,60 @@ namespace Infragistics.Win.UltraWinGrid
                 UltraGridCell cell = _EditCell;
                 CloseEditor();
                 cell.Value = item.DataValue;
+            };
+            return cb;
+        }
+
+        /// <summary>
+        /// The filter drop-down of a column whose operand comes from the filter UI provider: the provider's menu items.
+        /// A date range item filters on its range, Equals/Before/After on the date typed in the cell, Between on
+        /// the two dates typed there joined by '-', Clear Filter clears the column's filter.
+        /// </summary>
+        private ComboBox ProviderDropDown(UltraGridFilterUIProvider provider, UltraGridFilterCell cell)
+        {
+            ComboBox cb = new ComboBox { DisplayMember = "DisplayText" };
+            void Add(IEnumerable<FilterTool> tools)
+            {
+                foreach (FilterTool tool in tools)
+                    if (tool is FilterMenuTool menu)
+                        Add(menu.Tools);
+                    else
+                        cb.Items.Add(tool);
+            }
+            Add(provider.PopulateMenu());
+            string typed = cell.Text;
+            cb.TextChanged += (s, a) => typed = cb.SelectedIndex < 0 ? cb.Text : typed;
+            cb.SelectionChangeCommitted += (s, a) =>
+            {
+                string id = ((FilterTool)cb.SelectedItem).Id;
+                CloseEditor();
+                List<object> dates = typed.Split('-').Select(t => TryParse(t, typeof(DateTime), out object d) ? d : null).Where(d => d is DateTime).ToList();
+                var operators = new Dictionary<string, FilterComparisionOperator>
+                {
+                    { "Equals", FilterComparisionOperator.Equals }, { "Before", FilterComparisionOperator.LessThan }, { "After", FilterComparisionOperator.GreaterThan }
+                };
+                ColumnFilter filter = new ColumnFilter(cell.Column);
+                if (id == "Between")
+                {
+                    if (dates.Count < 2)
+                        return;
+                    filter.FilterConditions.Add(new FilterCondition(cell.Column, FilterComparisionOperator.GreaterThanOrEqualTo, dates[0]));
+                    filter.FilterConditions.Add(new FilterCondition(cell.Column, FilterComparisionOperator.LessThanOrEqualTo, dates[1]));
+                }
+                else if (operators.TryGetValue(id, out FilterComparisionOperator op))
+                {
+                    // Without a typed date the operator waits for the one typed next.
+                    cell.FilterOperator = op;
+                    if (dates.Count == 0)
+                        return;
+                    filter.FilterConditions.Add(new FilterCondition(cell.Column, op, dates[0]));
+                }
+                else if (id != "Clear Filter")
+                {
+                    cell.FilterOperator = FilterComparisionOperator.Equals;
+                    filter.FilterConditions.Add(new FilterCondition(cell.Column, FilterComparisionOperator.Equals, new SpecialFilterOperand(id)));
+                }
+                ApplyFilter(cell, filter);
             };
             return cb;
         }
@@ -636,6 +692,12 @@ namespace Infragistics.Win.UltraWinGrid
                 FilterComparisionOperator op = value is BlanksClass || value is NonBlanksClass ? FilterComparisionOperator.Equals : cell.FilterOperator;
                 filter.FilterConditions.Add(new FilterCondition(cell.Column, op, value));
             }
+            ApplyFilter(cell, filter);
+        }
+
+        /// <summary>Offers the column's new filter to BeforeRowFilterChanged and applies it unless cancelled.</summary>
+        private void ApplyFilter(UltraGridCell cell, ColumnFilter filter)
+        {
             BeforeRowFilterChangedEventArgs e = new BeforeRowFilterChangedEventArgs(filter);
             BeforeRowFilterChanged?.Invoke(this, e);
             if (e.Cancel)
