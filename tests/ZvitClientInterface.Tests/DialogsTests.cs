@@ -104,8 +104,13 @@ namespace ZvitClientInterface.Tests
                 TestEnv.Answer<FormSaveChangesDecision>(f =>
                 {
                     Assert.Equal("Закриття", f.Text);
-                    Field<CheckBox>(f, "checkEdit1").Checked = true;
-                    Click(f, "ultraBtNo");
+                    // The whole wrapped question shows above the check box.
+                    Label question = Field<Label>(f, "labelControl1");
+                    CheckBox box = Field<CheckBox>(f, "checkEdit1");
+                    Size text = TextRenderer.MeasureText(question.Text, question.Font, new Size(question.Width, 0), TextFormatFlags.WordBreak);
+                    Assert.True(question.Height >= text.Height + question.Padding.Vertical && question.Bottom <= box.Top, question.Bounds + " over " + box.Bounds);
+                    box.Checked = true;
+                    TestEnv.ClickCentre(Field<Control>(f, "ultraBtNo"));
                 });
                 Assert.Equal(DialogResult.No, FormSaveChangesDecision.ShowDecision(TestEnv.Window, "Закриття", out bool all));
                 Assert.True(all);
@@ -176,12 +181,12 @@ namespace ZvitClientInterface.Tests
                     var lw = Field<Infragistics.Win.UltraWinListView.UltraListView>(f, "lwDB");
                     lw.Items[1].Activate();
                     Field<CheckBox>(f, "cbSaveGUID").Checked = true;
-                    Click(f, "btOK");
+                    TestEnv.ClickCentre(Field<Control>(f, "btOK"));
                 });
                 Assert.True(FormSelectObjFactory.SelectObjFactory(bases, out bool save, out Guid guid));
                 Assert.True(save);
                 Assert.Equal(g2, guid);
-                TestEnv.Answer<FormSelectObjFactory>(f => Click(f, "btCancel"));
+                TestEnv.Answer<FormSelectObjFactory>(f => TestEnv.ClickCentre(Field<Control>(f, "btCancel")));
                 Assert.False(FormSelectObjFactory.SelectObjFactory(bases, out save, out guid));
                 Assert.Equal(Guid.Empty, guid);
                 Assert.False(FormSelectObjFactory.SelectObjFactory(new Dictionary<Guid, string>(), out save, out guid));

@@ -167,6 +167,7 @@ namespace ZvitClientInterface.Tests
                     b.Columns["NAME"].Header.VisiblePosition = 0;
                     b.Columns["ID"].Header.VisiblePosition = 1;
                     b.Columns["DT"].SortIndicator = SortIndicator.Descending;
+                    b.SortedColumns.Add(b.Columns["FLAG"], false, true);
                     gc.SaveView();
                     Assert.True(gc.IsCommonParamsSaved);
                 }
@@ -179,6 +180,8 @@ namespace ZvitClientInterface.Tests
                     Assert.Equal(0, b.Columns["NAME"].Header.VisiblePosition);
                     Assert.Equal(SortIndicator.Descending, b.Columns["DT"].SortIndicator);
                     Assert.True(b.Columns["FLAG"].Hidden);
+                    // Grouped by FLAG (its groups in order), by date descending within a group.
+                    Assert.Equal(new[] { "Рахунок акт", "Анульований", "Накладна", "Акт" }, Names(g));
                 }
                 Assert.Contains("name=\"FLAG\" excluded=\"False\"", File.ReadAllText(file));
                 File.Delete(file);
@@ -219,6 +222,29 @@ namespace ZvitClientInterface.Tests
                         gc2.SetFilterAccordingToConfig(old, true);
                         Assert.Equal(new[] { "Анульований" }, Names(g2));
                     }
+                }
+            });
+        }
+
+        [Fact]
+        public void DateColumnFilterMenuOffersTheProgramsDateFiltersAndAppliesTheChosenOne()
+        {
+            TestEnv.Run(() =>
+            {
+                DataTable t = Docs();
+                t.Rows[1]["DT"] = DateTime.Today.AddHours(9);
+                using (Shown(t, out UltraGrid g))
+                {
+                    new GridController(g).FilterOn();
+                    g.Rows.FilterRow.Cells["DT"].Activate();
+                    g.PerformAction(UltraGridAction.EnterEditMode);
+                    ComboBox menu = g.Controls.OfType<ComboBox>().Single();
+                    List<string> items = menu.Items.Cast<object>().Select(menu.GetItemText).ToList();
+                    Assert.Contains("За поточний місяць", items);
+                    Assert.DoesNotContain("За поточний рік", items);
+                    menu.SelectedIndex = items.IndexOf("За сьогоднішній день");
+                    Call(menu, "OnSelectionChangeCommitted", EventArgs.Empty);
+                    Assert.Equal(new[] { "Рахунок акт" }, Names(g));
                 }
             });
         }
@@ -270,7 +296,7 @@ namespace ZvitClientInterface.Tests
                     FormGridSearch s = Application.OpenForms.OfType<FormGridSearch>().Single();
                     SimpleButton find = Field<SimpleButton>(s, "btnFind");
                     List<string> found = new List<string>();
-                    Action next = () => { find.PerformClick(); found.Add(g.ActiveCell.Row.Index + ":" + g.ActiveCell.Column.Key); };
+                    Action next = () => { TestEnv.ClickCentre(find); found.Add(g.ActiveCell.Row.Index + ":" + g.ActiveCell.Column.Key); };
                     s.SearchText = "акт";
                     next(); next(); next(); next();
                     Assert.Equal(new[] { "0:NAME", "0:NOTE", "1:NAME", "2:NAME" }, found);
@@ -325,7 +351,7 @@ namespace ZvitClientInterface.Tests
                         ug.Rows.Single(r => (string)r.Cells["Key"].Value == "SUM").Activate();
                         Tool(f, "ButtonToolUp");
                         f.HideEmptyColumns = true;
-                        Field<SimpleButton>(f, "ubtOK").PerformClick();
+                        TestEnv.ClickCentre(Field<SimpleButton>(f, "ubtOK"));
                     });
                     Assert.Equal(DialogResult.OK, gc.Show());
                     Assert.True(b.Columns["DT"].Hidden);
@@ -340,7 +366,7 @@ namespace ZvitClientInterface.Tests
                         Tool(f, "ButtonToolDown");
                         Assert.True(b.Columns["FLAG"].Hidden);
                         f.HideEmptyColumns = false;
-                        Call(Field<SimpleButton>(f, "ubtCancel"), "OnClick", EventArgs.Empty);
+                        TestEnv.ClickCentre(Field<SimpleButton>(f, "ubtCancel"));
                     });
                     Assert.Equal(DialogResult.Cancel, gc.Show());
                     Assert.True(gc.HideEmptyColumns);
@@ -421,11 +447,12 @@ namespace ZvitClientInterface.Tests
                 using (Shown(Docs(), out UltraGrid g))
                 {
                     g.ActiveRow = g.Rows[2];
+                    // The rows each viewer shows on screen.
                     int rows = -1, active = -1;
                     Action<FormZBase> look = f =>
                     {
                         UltraGrid v = f.Controls.OfType<UltraGrid>().Single();
-                        rows = v.Rows.Count;
+                        rows = v.ActiveRowScrollRegion.VisibleRows.Count;
                         active = v.ActiveRow?.Index ?? -1;
                         f.Close();
                     };
@@ -438,7 +465,7 @@ namespace ZvitClientInterface.Tests
                     TestEnv.Answer<FormZBase>(f =>
                     {
                         UltraGrid v = f.Controls.OfType<UltraGrid>().Single();
-                        rows = v.Rows.Count;
+                        rows = v.ActiveRowScrollRegion.VisibleRows.Count;
                         Assert.Equal("System.Double", v.Rows[2].Cells["DataType"].Value);
                         f.Close();
                     });
