@@ -115,13 +115,14 @@ namespace Server
 
         public long GetPacketParentDoc(long cardCode) => Card(cardCode)?["IDPARENT"] is long parent && parent > 0 ? parent : cardCode;
 
-        /// <summary>The firm's packets of the period: its cards of the form's parent forms.</summary>
+        /// <summary>The firm's packets of the period: its cards of the form's parent forms, named by the card or else by its form.</summary>
         public DataTable GetAllPacketsByPeriod(long formCode, DateTime perDate, EPeriodType perType, long orgCode, DocMoveType moveType, long cardCode)
         {
             HashSet<long> parents = new HashSet<long>(Rows("FORMPACK", "FORM", formCode).Select(r => (long)r["PARENT"]));
             DataTable t = NewTable("CODE", "FORM", "PERDATE", "PERTYPE", "STATUS", "CONSOLED", "MODDATE", "NOTES", "CHARCODE", "DOCNAME");
             foreach (DataRow c in PeriodCards(orgCode, perDate, (int)perType).Where(c => parents.Contains((long)c["FORM"])))
-                t.Rows.Add(c["CODE"], c["FORM"], c["PERDATE"], c["PERTYPE"], c["STATUS"], c["CONSOLED"], c["MODDATE"], c["NOTES"], FormCharCode(c), c["DOCNAME"]);
+                t.Rows.Add(c["CODE"], c["FORM"], c["PERDATE"], c["PERTYPE"], c["STATUS"], c["CONSOLED"], c["MODDATE"], c["NOTES"], FormCharCode(c),
+                    c.IsNull("DOCNAME") ? Form((long)c["FORM"])["NAME"] : c["DOCNAME"]);
             return t;
         }
 
