@@ -26,10 +26,6 @@ namespace ZvitClientInterface.Tests
 
         private static void Click(Form f, string button) => Field<Button>(f, button).PerformClick();
 
-        /// <summary>A mouse click on a button (also one that takes no focus, which PerformClick skips).</summary>
-        private static void MouseClick(Control c) =>
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
-
         private static List<Button> Answers(FormTextPrm f) =>
             Field<Panel>(f, "panel1").Controls.OfType<Button>().Where(b => b.Tag is int).OrderBy(b => (int)b.Tag).ToList();
 
@@ -354,7 +350,7 @@ namespace ZvitClientInterface.Tests
                 {
                     Assert.Equal(variants, Answers(f).Select(b => b.Text));
                     Assert.False(Field<Button>(f, "bt3").Visible);
-                    MouseClick(Answers(f)[1]);
+                    TestEnv.ClickCentre(Answers(f)[1]);
                 });
                 Assert.Equal(1, FormTextPrm.CallFormTextPrm(2023, "Що робити?", "Питання", "q", variants));
                 int fromWorker = -5;
@@ -362,7 +358,7 @@ namespace ZvitClientInterface.Tests
                 TestEnv.Answer<FormTextPrm>(f =>
                 {
                     onUi = !f.InvokeRequired;
-                    MouseClick(Answers(f)[2]);
+                    TestEnv.ClickCentre(Answers(f)[2]);
                 });
                 var worker = new Thread(() => fromWorker = FormTextPrm.CallFormTextPrmSafe(2023, "Що робити?", "Питання", "q", variants));
                 worker.Start();
@@ -412,9 +408,9 @@ namespace ZvitClientInterface.Tests
                 {
                     Assert.False(Answers(f)[0].Enabled);
                     Assert.Equal("Вступ\nне підписано\n", f.ProtoText);
-                    MouseClick(Answers(f)[1]);
+                    TestEnv.ClickCentre(Answers(f)[1]);
                     Assert.True(f.Visible);
-                    MouseClick(Answers(f)[1]);
+                    TestEnv.ClickCentre(Answers(f)[1]);
                 });
                 Assert.Equal(DialogResult.Ignore, FormTextPrm.CallFormTextPrm(cfg));
                 Assert.Equal(new[] { 1, 1 }, asked);
@@ -452,7 +448,7 @@ namespace ZvitClientInterface.Tests
                 };
                 foreach (var (buttons, button, result) in cases)
                 {
-                    TestEnv.Answer<FormTextPrm>(f => MouseClick(Field<Button>(f, button)));
+                    TestEnv.Answer<FormTextPrm>(f => TestEnv.ClickCentre(Field<Button>(f, button)));
                     Assert.Equal(result, FormTextPrm.ShowFromMainThread("Продовжити?", "Питання", "q", buttons));
                 }
             });
