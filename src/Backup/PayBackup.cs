@@ -114,8 +114,14 @@ namespace ZvitClientInterface.Backup
 						{
 							// Each matching organization gets its own download session.
 							Guid session = bakIntf.BeginDownload(schemas, dictTabs);
-							R_DownloadData(session, schemas, tree, Convert.ToInt64(dr.CODE), zw, bakIntf, prmsProgress, uniqNodes);
-							bakIntf.EndDownload(session, false);
+							try
+							{
+								R_DownloadData(session, schemas, tree, Convert.ToInt64(dr.CODE), zw, bakIntf, prmsProgress, uniqNodes);
+							}
+							finally
+							{
+								bakIntf.EndDownload(session, false);
+							}
 							
 						}
 					}
@@ -125,6 +131,7 @@ namespace ZvitClientInterface.Backup
 			}
 			catch
 			{
+				throw;
 			}
 		}
 
@@ -335,6 +342,7 @@ namespace ZvitClientInterface.Backup
 			}
 			catch
 			{
+				throw;
 			}
 
 			dataTable.Rows.Add(row);
@@ -679,7 +687,7 @@ namespace ZvitClientInterface.Backup
 					long nNewKey = 0;
 
 					//Temporary patch
-					if (table == "HBDEPART" && restHeader.Version < 1001215)
+					if (table == "HBDEPART" && restHeader.Version < 1001215 && !tab.RefsTo.Cast<TableRef>().Any(r => r.SrcField == "DEPCODE" && r.SDstTable == "HBDEPART"))
 					{
 						// Backups with a header version below 1001215 lack the HBDEPART
 						// self-reference DEPCODE -> CODE. It is added here so department parent
@@ -822,7 +830,6 @@ namespace ZvitClientInterface.Backup
 
 								//Очистка и выключение
 
-								prevTableName = string.Empty;
 								dt.Rows.Clear();
 							}
 
@@ -901,8 +908,9 @@ namespace ZvitClientInterface.Backup
 											sFieldName = "D" + i.ToString();
 										}
 
+										if (memTable.Rows[0][sFieldName] == System.DBNull.Value) continue;
 										long curD = Convert.ToInt64(memTable.Rows[0][sFieldName]);
-										if (dictTabKeys["ZRPVO"].ContainsKey(curD))
+										if (dictTabKeys.ContainsKey("ZRPVO") && dictTabKeys["ZRPVO"].ContainsKey(curD))
 										{
 											memTable.Rows[0][sFieldName] = dictTabKeys["ZRPVO"][curD];
 										}
@@ -974,6 +982,7 @@ namespace ZvitClientInterface.Backup
 			}
 			catch
 			{
+				throw;
 			}
 		}
 

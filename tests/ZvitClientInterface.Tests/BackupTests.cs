@@ -374,7 +374,8 @@ namespace ZvitClientInterface.Tests
                 DataRow board = T("ZRPBOARD").NewRow();
                 board["CODE"] = 60L;
                 board["IDPERS"] = 7L;
-                for (int d = 1; d <= 31; d++)
+                // A month of 30 days: D31 stays empty.
+                for (int d = 1; d <= 30; d++)
                     board[$"D{d:D2}"] = 3L;
                 T("ZRPBOARD").Rows.Add(board);
                 AddRow("ZRPCALCVO", ("CODE", 50L), ("IDPERS", 7L), ("IDVO", 3L), ("SUMMA", 8000.0));
