@@ -86,9 +86,12 @@ namespace ZvitClientInterface.Backup
             long sz = 0;
             try
             {
-                foreach (ZipEntry entry in new ZipFile(_FileName))
+                using (ZipFile zipFile = new ZipFile(_FileName))
                 {
-                    sz += entry.Size;
+                    foreach (ZipEntry entry in zipFile)
+                    {
+                        sz += entry.Size;
+                    }
                 }
                 return sz;
             }
