@@ -303,7 +303,7 @@ namespace ZvitClientInterface.BakZvb
 						}
 					}
 					// Sends the buffered values of the last card in the file.
-					if (_CardTable.Rows.Count > 0 && _CardCode > 0 && _FormCode > 0)
+					if (_CardTable != null && _CardTable.Rows.Count > 0 && _CardCode > 0 && _FormCode > 0)
 						RestoreCardVal(false);
 
 					uobj.FillFormTypeMonthPers(_DstFirmCode);
@@ -1097,8 +1097,11 @@ namespace ZvitClientInterface.BakZvb
 				row["KVED"] = _Firm2.Kved;
 				row["OKONX"] = _Firm2.Okonx;
 			}
-			row["LEADPOS"] = _Firm2.LeadPOS;
-			row["CHIEFACCPOS"] = _Firm2.ChiefAccPOS;
+			if (_Firm2 != null)
+			{
+				row["LEADPOS"] = _Firm2.LeadPOS;
+				row["CHIEFACCPOS"] = _Firm2.ChiefAccPOS;
+			}
 			// Start date is January 1 of the year before the current one.
 			row["DATEBEG"] = new DateTime(DateTime.Now.Year - 1, 1, 1);
 			tbl.Rows.Add(row);
@@ -1156,8 +1159,11 @@ namespace ZvitClientInterface.BakZvb
 			row["CORPSNUM"] = _FirmAdr.NumKor;
 			row["APARTNUM"] = _FirmAdr.NumKv;
 			row["ADDADDR"] = _FirmAdr.DopAdr;
-			row["STREETCAT"] = GetSprCodeByName(refBook, "HBStreetCat", _FirmAdr2.TipUl, "STREETCAT");
-			row["TRUNK"] = _FirmAdr2.TelKod;
+			if (_FirmAdr2 != null)
+			{
+				row["STREETCAT"] = GetSprCodeByName(refBook, "HBStreetCat", _FirmAdr2.TipUl, "STREETCAT");
+				row["TRUNK"] = _FirmAdr2.TelKod;
+			}
 			tbl.Rows.Add(row);
 			tbl = uobj.UploadTable(_UpSession, ref tbl, "CODE", "GEN_ORGADR_ID");
 			// Phone records that follow attach to this address.
@@ -1990,6 +1996,13 @@ namespace ZvitClientInterface.BakZvb
 			IReps reps = DMFEnvironment.CurrEnvironment.Provider.GetObject(typeof(IReps)) as IReps;
 			if (_TabCardJrnOp != null && _TabCardJrnOp.Rows.Count > 0)
 			{
+				if (_TabDocSign == null)
+				{
+					_TabDocSign = new ZvitData.RepDS.DOCSIGNDataTable();
+					_TabDocSign.Columns["CODE"].AutoIncrement = true;
+					_TabDocSign.Columns["CODE"].AutoIncrementSeed = 0;
+					_TabDocSign.Columns["CODE"].AutoIncrementStep = -1;
+				}
 				param.SecondProgressMax = _TabCardJrnOp.Rows.Count;
 				param.SecondProgressCur = 0;
 				OnProgress(param.ProgressMax, param.ProgressCur, param);

@@ -224,6 +224,32 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
+        public void Restore_TakesAFileWithoutItsOptionalRecords()
+        {
+            TestEnv.Run(() =>
+            {
+                AddForms();
+                // A firm with neither tFirm2 nor tFirmAdr2, and no cards.
+                ZvbWriter w = new ZvbWriter().R(tFirm, new RpgPackFirm { EDRPOU = "33335555", ShNm = "Дубок", PlTyp = 1 }).R(tFirm1, new RpgPackFirm1())
+                    .R(tFirmAdr, new RpgPackFirmAdr { Cd = 1, NmUl = "Садова", NmDom1 = "2" });
+                var restore = new ZvbRestore(w.Save());
+                restore.Restore(new ThRestoreParams());
+                Assert.Equal("Дубок", Rows("ORG", "CODE", restore.DstFirmCode).Single()["NAME"]);
+                Assert.Single(Rows("ORGADR", "ORG", restore.DstFirmCode));
+
+                // A card with a journal operation but no signature record.
+                w = Card(Firm("33336666", 1), "J0100115", 81, 0, false, (1, 1, "1"))
+                    .R(tJrnlData2, new ZvCardJournal2 { res = BitConverter.GetBytes(81) })
+                    .R(tJrnlOpr, new ZvCardJournalOper { FileName = "J0100115_2", OperType = 1, KvtNum = "0" });
+                restore = new ZvbRestore(w.Save());
+                restore.Restore(new ThRestoreParams());
+                DataRow card = Rows("CARD", "ORGCODE", restore.DstFirmCode).Single();
+                Assert.Single(Rows("CARDJOURNALOPER", "CARDCODE", card["CODE"]));
+                Assert.Single(Rows("DOCSIGN", "CARDCODE", card["CODE"]));
+            });
+        }
+
+        [Fact]
         public void Restore_RefusesFirmThatExists()
         {
             TestEnv.Run(() =>
