@@ -119,8 +119,8 @@ namespace ZvitClientInterface.Client
 					}
 					// Width comes from the text of the values, using the current culture's decimal
 					// separator. With a comma separator, "-1234,5" and "12,375" give integer part
-					// 5 (sign included) and fraction 3. The integer width is raised to at least
-					// 14, giving "(14,3)".
+					// 5 (sign included) and fraction 3. The total width (integer part, separator
+					// and fraction) is raised to at least 14, giving "(14,3)".
 					if (dc.DataType == typeof(double) || dc.DataType == typeof(decimal))
 					{
 						// Будем определять ширину целой и дробной части (полей)
@@ -153,7 +153,7 @@ namespace ZvitClientInterface.Client
 							}
 						}
 						// Получаем ширину числа
-						dataSize = String.Format("({0},{1})", integ < 14 ? 14 : integ, r);
+						dataSize = String.Format("({0},{1})", integ + r + 1 < 14 ? 14 : integ + r + 1, r);
 					}
 
 					// Field names are cut to 10 characters, so columns sharing their first 10
