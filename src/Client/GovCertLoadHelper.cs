@@ -66,7 +66,7 @@ namespace ZvitClientInterface.Client
 							continue;
 						}
 
-						if (checkForDateEnd && (dt >= (uAExtCertInfo.GetDateBeg)))
+						if (checkForDateEnd && (dt >= (uAExtCertInfo.GetDateEnd)))
 						{
 							continue;
 						}

@@ -170,15 +170,16 @@ namespace ZvitClientInterface.Tests
         }
 
         [Fact]
-        public void LoadCert_NewCertsOnlyReplaceTheOneRowAndOnlyBeforeTheyStart()
+        public void LoadCert_NewCertsOnlyReplaceTheOneRowAndOnlyBeforeTheyEnd()
         {
             TestEnv.Run(() =>
             {
                 Add("CERTIF", ("CODE", 7L), ("SERIAL", "OLD"), ("EDRPOU", "22222222"), ("DRFO", "22222222"));
-                // Already valid (2025): not loaded over the row; no row of 11111111 to replace; not a certificate.
-                var certs = new Dictionary<string, byte[]> { { "a", Cert("gov-crypt.cer") }, { "b", Cert("gov-future.cer") }, { "c", new byte[] { 1, 2, 3 } } };
-                Assert.Empty(GovCertLoadHelper.LoadCert(certs, true, true));
-                Assert.Equal(new object[] { "OLD" }, TestEnv.Server.Rows("CERTIF").Select(r => r["SERIAL"]));
+                Add("CERTIF", ("CODE", 8L), ("SERIAL", "OLD"), ("EDRPOU", "33333333"), ("DRFO", "33333333"));
+                // Valid until 2035: loaded over its one row; ended in 2020: not loaded; no row of 11111111 to replace; not a certificate.
+                var certs = new Dictionary<string, byte[]> { { "a", Cert("gov-crypt.cer") }, { "d", Cert("gov-expired.cer") }, { "b", Cert("gov-future.cer") }, { "c", new byte[] { 1, 2, 3 } } };
+                Assert.Equal(new[] { "a" }, GovCertLoadHelper.LoadCert(certs, true, true));
+                Assert.Equal(new object[] { "AD30191C5F5DB1FECAC01DEEC9999D0D2D7E3E17", "OLD" }, TestEnv.Server.Rows("CERTIF").Select(r => r["SERIAL"]));
             });
         }
     }
