@@ -106,7 +106,7 @@ namespace ZvitClientInterface
                 var tab = button.GetContext(typeof(ITabItem)) as UltraTab;
                 if (tab == null)
                     return false;
-                if (tab.AllowClosing == DefaultableBoolean.True)
+                if (tab.AllowClosing != DefaultableBoolean.False)
                 {
                     // Centres the cross. For example, a 16 x 16 button gives an offset of 5, so
                     // the first line runs from (X + 5, Y + 4) to (Right - 5, Bottom - 6).
