@@ -36,7 +36,8 @@ namespace ZvitClientInterface
                 return base.MeetsCriteria(row);
             }
             DateTime compValue = (DateTime) this.CompareValue;
-            return compValue.Date == Convert.ToDateTime(value).Date;
+            bool sameDay = compValue.Date == Convert.ToDateTime(value).Date;
+            return this.ComparisionOperator == FilterComparisionOperator.DoesNotContain ? !sameDay : sameDay;
         }
 
         //Replaces the conditions of date columns and drop-down list columns with custom ones

@@ -707,6 +707,10 @@ namespace ZvitClientInterface.Tests
                     Assert.Equal(new[] { "Акт" }, Names(g));
                     Assert.IsType<CustomFilterCondition>(g.DisplayLayout.Bands[0].ColumnFilters["DT"].FilterConditions[0]);
                     g.DisplayLayout.Bands[0].ColumnFilters.ClearAllFilters();
+                    ((UltraGridFilterCell)g.Rows.FilterRow.Cells["DT"]).FilterOperator = FilterComparisionOperator.DoesNotContain;
+                    Type(g, "01.03.2024", "DT");
+                    Assert.Equal(new[] { "Рахунок акт", "Накладна", "Анульований" }, Names(g));
+                    g.DisplayLayout.Bands[0].ColumnFilters.ClearAllFilters();
                     g.Rows.FilterRow.Cells["STATE"].Value = BlanksClass.Value;
                     Assert.Equal(new[] { "Рахунок акт", "Накладна", "Анульований" }, Names(g));
                     g.Rows.FilterRow.Cells["STATE"].Value = NonBlanksClass.Value;
