@@ -72,10 +72,13 @@ namespace ZvitClientInterface
                         // before the first box exists.
                         if (_MsgBox == null)
                         {
-                            _MsgBox = new RetryMessageBox();
+                            var box = new RetryMessageBox();
+                            _MsgBox = box;
                             _MsgBox.Text = "Помилка з'єднання";
                             _MsgBox.Message = GetMessage(ex);
-                            _Terminate = (_MsgBox.ShowDialog() != DialogResult.Retry);
+                            _Terminate = (box.ShowDialog() != DialogResult.Retry);
+                            if (_MsgBox == box)
+                                _MsgBox = null;
                         }
                         return;
                     }));
