@@ -276,8 +276,9 @@ namespace ZvitClientInterface
                         continue;
                 }
 
-                // Add throws if two add-ins report the same GUID.
-                connInfos.Add(isproDbId, dbInfo);
+                // The first add-in reporting a GUID is kept; later ones with the same GUID are skipped.
+                if (!connInfos.ContainsKey(isproDbId))
+                    connInfos.Add(isproDbId, dbInfo);
             }
 
             return connInfos;
@@ -400,6 +401,7 @@ namespace ZvitClientInterface
             }
 
             object addinObj = GetISPROAddinObject(selectedGuid);
+            found = false;
             if (addinObj != null)
             {
                 found = ResetCallBack(addinObj);
