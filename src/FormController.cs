@@ -95,8 +95,8 @@ namespace ZvitClientInterface
                 writer.WriteEndElement();
 
                 writer.WriteStartElement(FV_VISTASK);
-                // Always written as false, so a restored form is never shown in the taskbar.
-                writer.WriteValue(false);
+                // Written as the form's current taskbar setting, restored on load.
+                writer.WriteValue(_Form.ShowInTaskbar);
                 writer.WriteEndElement();
 
                 writer.WriteStartElement(FV_WINSTATE);
