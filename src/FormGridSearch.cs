@@ -263,9 +263,9 @@ namespace ZvitClientInterface
         private void FormGridSearch_Load(object sender, EventArgs e)
         {
             CenterToScreen();
-            // This runs after any SearchText set before showing, so Find stays disabled until the
-            // text is edited.
-            btnFind.Enabled = false;
+            // This runs after any SearchText set before showing, so Find is enabled only when that
+            // text is non-blank.
+            btnFind.Enabled = this.cmbWhat.Text.Trim().Length > 0;
         }
         #region Windows Form Designer generated code
 
