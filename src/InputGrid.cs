@@ -485,6 +485,7 @@ namespace ZvitClientInterface
 
 		protected override void OnAfterCellActivate()
 		{
+			base.OnAfterCellActivate();
 			// Any cell that allows editing enters edit mode as soon as it becomes active.
 			// ActiveCell must not be null here.
 			if(this.ActiveCell.CanEnterEditMode)
