@@ -242,10 +242,12 @@ namespace ZvitClientInterface.KzForm
                 object w = null;
                 w = Client.Globals.MainWindow.ShowWait(Properties.Resource.WaitingExportDBF);
                 (w as UserControl).Refresh();
+                Exception threadError = null;
+                bool exportOk = false;
                 try
                 {
-                    // The export runs on a worker thread. Errors inside it are only logged and
-                    // never reach the outer catch.
+                    // The export runs on a worker thread. Errors inside it are logged there and
+                    // rethrown to the outer catch once the thread ends.
                     System.Threading.Thread workThread = new System.Threading.Thread((System.Threading.ThreadStart)(() =>
                     {
                         try
@@ -267,9 +269,11 @@ namespace ZvitClientInterface.KzForm
                             }
                             //Delete temporary folder with DBF-files:
                             ZvitInterface.ObjHelper.Progress.DeleteFolder(System.IO.Path.GetDirectoryName(exported[0]), true);
+                            exportOk = true;
                         }
                         catch (Exception ex)
                         {
+                            threadError = ex;
                             Logger.LogException("ExpBudget.ShowExpFrm_QuartedYearForms", ex, "Inside thread");
                         }
                     }));
@@ -280,6 +284,7 @@ namespace ZvitClientInterface.KzForm
                     {
                         Application.DoEvents();
                     }
+                    if (threadError != null) throw threadError;
                 }
                 catch (Exception ex)
                 {
@@ -291,7 +296,7 @@ namespace ZvitClientInterface.KzForm
                     // The wait indicator is hidden even when starting the export throws.
                     if (w != null) Client.Globals.MainWindow.HideWait(w);
                 }
-                MsgBox.Show(string.Format(Properties.Resource.ExpSuccess, ExportFolder), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                if (exportOk) MsgBox.Show(string.Format(Properties.Resource.ExpSuccess, ExportFolder), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
 
@@ -315,6 +320,8 @@ namespace ZvitClientInterface.KzForm
                 object w = null;
                 w = Client.Globals.MainWindow.ShowWait(Properties.Resource.WaitingExportDBF);
                 (w as UserControl).Refresh();
+                Exception threadError = null;
+                bool exportOk = false;
                 try
                 {
                     System.Threading.Thread workThread = new System.Threading.Thread((System.Threading.ThreadStart)(() =>
@@ -335,9 +342,11 @@ namespace ZvitClientInterface.KzForm
                             }
                             //Delete temporary folder with DBF-files:
                             ZvitInterface.ObjHelper.Progress.DeleteFolder(System.IO.Path.GetDirectoryName(exported[0]), true);
+                            exportOk = true;
                         }
                         catch (Exception ex)
                         {
+                            threadError = ex;
                             Logger.LogException("ExpBudget.ShowExpFrm", ex, "Inside thread");
                         }
                     }));
@@ -346,6 +355,7 @@ namespace ZvitClientInterface.KzForm
                     {
                         Application.DoEvents();
                     }
+                    if (threadError != null) throw threadError;
                 }
                 catch (Exception ex)
                 {
@@ -356,7 +366,7 @@ namespace ZvitClientInterface.KzForm
                 {
                     if (w != null) Client.Globals.MainWindow.HideWait(w);
                 }
-                MsgBox.Show(string.Format(Properties.Resource.ExpSuccess, ExportFolder), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                if (exportOk) MsgBox.Show(string.Format(Properties.Resource.ExpSuccess, ExportFolder), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
     }
