@@ -169,7 +169,10 @@ namespace ZvitClientInterface
                     {
                         _CurPage = Convert.ToInt32(_Enumerator.Current);
                         if (_Enumerator.MoveNext())
+                        {
+                            _PagesCnt++;
                             _NextPage = Convert.ToInt32(_Enumerator.Current);
+                        }
                         else
                             _HasNext = false;
                     }
@@ -237,6 +240,7 @@ namespace ZvitClientInterface
             if (_PrintBlankPage)
             {
                 _PrintBlankPage = false;
+                e.HasMorePages = true;
                 return;
             }
             e.HasMorePages = true;
@@ -256,6 +260,7 @@ namespace ZvitClientInterface
             if (_Collate)
             {
                 _Page.Next();
+                _PrintBlankPage = false;
                 if (!_Page.HasNext)
                     if (_Page.Invalid)
                     {
@@ -268,7 +273,6 @@ namespace ZvitClientInterface
                     else
                         if ((_Page.PagesCnt % 2 == 1) && (_PrintDoc.PrinterSettings.Duplex != Duplex.Simplex) && (_PrintDoc.PrinterSettings.Duplex != Duplex.Default))
                             _PrintBlankPage = true;
-                _PrintBlankPage = false;
             }
             else
                 if (++_CurCopy > _Copies)

@@ -247,6 +247,13 @@ namespace ZvitClientInterface.Tests
                     DogPrint._PrinterSettings.Collate = false;
                     batch = PdfPages(PrintedPdf(() => new DogPrint(ThreePageDocument(), 3).Print()));
                     Assert.Equal(new[] { pages[1], pages[1], pages[2], pages[2] }, batch);
+                    // Collated duplex copies of three pages: a blank back page before the next copy.
+                    DogPrint._PrinterSettings.Collate = true;
+                    DogPrint._PrinterSettings.Duplex = Duplex.Vertical;
+                    DogPrint._Ranges = new[] { R(1, 3) };
+                    batch = PdfPages(PrintedPdf(() => new DogPrint(ThreePageDocument(), 3).Print()));
+                    Assert.Equal(pages.Concat(pages), batch.Where((page, i) => i != 3));
+                    Assert.DoesNotContain(batch[3], pages);
                 }
                 finally
                 {
