@@ -444,10 +444,10 @@ namespace ZvitClientInterface.Security.ActiveDirectory
             var sanExt = cert2.Extensions["2.5.29.17"]; // Subject Alternative Name OID
             if (sanExt != null)
             {
-                // Case-insensitive substring search over the formatted SAN text, not a per-entry
-                // comparison.
+                // Case-insensitive comparison of each entry in the formatted SAN text with the
+                // whole host name.
                 var sanFormatted = sanExt.Format(false);
-                if (sanFormatted.IndexOf(serverFqdn, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (SanContainsHost(sanFormatted, serverFqdn))
                 {
                     nameMatches = false;
                 }
@@ -457,7 +457,7 @@ namespace ZvitClientInterface.Security.ActiveDirectory
             if (nameMatches && !string.IsNullOrEmpty(cert2.Subject))
             {
                 // Простая проверка наличия имени хоста в поле Common Name (CN)
-                if (cert2.Subject.IndexOf("cn=" + serverFqdn, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (string.Equals(cert2.GetNameInfo(X509NameType.SimpleName, false), serverFqdn, StringComparison.OrdinalIgnoreCase))
                 {
                     nameMatches = false;
                 }
@@ -471,6 +471,20 @@ namespace ZvitClientInterface.Security.ActiveDirectory
             }
 
             return true;
+        }
+
+        private static bool SanContainsHost(string sanFormatted, string host)
+        {
+            foreach (var entry in sanFormatted.Split(new[] { ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var sep = entry.IndexOfAny(new[] { '=', ':' });
+                var value = (sep >= 0 ? entry.Substring(sep + 1) : entry).Trim();
+                if (string.Equals(value, host, StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         // Возвращает разрешенный FQDN DC/хоста для проверки доменного подключения.
