@@ -99,7 +99,9 @@ namespace ZvitClientInterface
                         // Invoke runs the refresh on the thread that owns the form, because this
                         // handler runs on a pool thread.
                         _FrmPatches.Invoke(new RefreshPatchEventHandler(FormNewPatchesList.RefreshData), _FrmPatches);
-                        AmtUpdateIcon(1);
+                        // The icon is set through the main form, because the patch form loses its
+                        // handle when its dialog closes.
+                        Globals.MainForm.Invoke(new Action<int>(AmtUpdateIcon), 1);
                     }
                 }
                 catch
