@@ -44,7 +44,7 @@ namespace ZvitClientInterface
                         //Search for the corresponding value in the drop-down list
                         foreach (var  valueListItem in ((Infragistics.Win.ValueList)cell.Column.ValueList).ValueListItems)
                         {
-                            if (valueListItem.DataValue.ToString()==cellValue.ToString())
+                            if (valueListItem.DataValue != null && valueListItem.DataValue.ToString()==cellValue.ToString())
                             {
                                 //If the cell value does not have a selection criterion in the drop-down list, we consider it blank
                                 bool isBlank = String.IsNullOrEmpty(valueListItem.DisplayText) && valueListItem.Appearance.Image == null;
@@ -67,7 +67,7 @@ namespace ZvitClientInterface
                         //Search for the corresponding value in the drop-down list
                         foreach (var valueListItem in ((Infragistics.Win.ValueList)cell.Column.ValueList).ValueListItems)
                         {
-                            if (valueListItem.DataValue.ToString() == cellValue.ToString())
+                            if (valueListItem.DataValue != null && valueListItem.DataValue.ToString() == cellValue.ToString())
                             {
                                 //If the cell value does not have a selection criterion in the drop-down list, we consider it blank
                                 bool isBlank = String.IsNullOrEmpty(valueListItem.DisplayText) && valueListItem.Appearance.Image == null;
