@@ -10,6 +10,7 @@ namespace WIA
     /// </summary>
 	[ComImport()]
 	[Guid("B4760F13-D9F3-4DF8-94B5-D225F86EE9A1")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface ICommonDialog
 	{
 		#region Methods
