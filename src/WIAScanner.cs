@@ -117,12 +117,9 @@ namespace ZvitClientInterface
             try
             {
                  dlg = (ICommonDialog)Activator.CreateInstance(Type.GetTypeFromCLSID(Guid.Parse("850D1D11-70F3-4BE5-9A11-77AA6B2BB201")));
-                 image = dlg.ShowAcquireImage(WiaDeviceType.ScannerDeviceType, 
-                                                        WiaImageIntent.UnspecifiedIntent, 
-                                                        WiaImageBias.MaximizeQuality,
-                                                        "{00000000-0000-0000-0000-000000000000}", false, true, false);
+                 image = dlg.ShowTransfer(scannerItem, wiaFormatBMP, false) as ImageFile;
 
-                // No image from the acquire dialog gives null, not an exception.
+                // No image from the transfer gives null, not an exception.
                 if (image == null)
                     return null;
 

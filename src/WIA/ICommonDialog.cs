@@ -32,6 +32,14 @@ namespace WIA
 		[MethodImplAttribute(MethodImplOptions.InternalCall)]
 		[return: MarshalAs(UnmanagedType.Interface)]
 		Device ShowSelectDevice([In]WiaDeviceType DeviceType = WiaDeviceType.UnspecifiedDeviceType, [In]bool AlwaysSelectDevice = false, [In] bool CancelError = false);
+
+		/// <summary>
+		/// Transfers an image from the given item of a connected device in the given format.
+		/// </summary>
+		[DispId(7)]
+		[MethodImplAttribute(MethodImplOptions.InternalCall)]
+		[return: MarshalAs(UnmanagedType.Struct)]
+		object ShowTransfer([In, MarshalAs(UnmanagedType.Interface)]Item Item, [In, MarshalAs(UnmanagedType.BStr)]string FormatID = "{00000000-0000-0000-0000-000000000000}", [In]bool CancelError = false);
 		#endregion
 	}
 }
