@@ -32,9 +32,9 @@ namespace ZvitClientInterface
             public Infragistics.Win.DrawPhase GetPhasesToFilter(
                 ref Infragistics.Win.UIElementDrawParams drawParams)
             {
-                // Only this one phase is filtered, so the colour is set before the image
-                // background is drawn.
-                return Infragistics.Win.DrawPhase.BeforeDrawImageBackground;
+                // Only this one phase is filtered, so the colour is set before the back
+                // colour is drawn.
+                return Infragistics.Win.DrawPhase.BeforeDrawBackColor;
             }
             #endregion === === DrawFilter === ===
         }

@@ -8,23 +8,18 @@ namespace Infragistics.Win.UltraWinEditors
     {
         /// <summary>
         /// The appearance's back colour (window colour when unset), offered to the draw filter's
-        /// back-colour phases the way a painted editor element would offer it.
+        /// BeforeDrawBackColor phase the way a painted editor element offers it before painting it;
+        /// later phases come after the colour is painted.
         /// </summary>
         internal static Color BackColor(Control editor, IUIElementDrawFilter filter, AppearanceBase appearance)
         {
             UIElementDrawParams p = new UIElementDrawParams();
             p.Element = new UIElement(editor, editor.ClientRectangle, editor);
             p.AppearanceData.BackColor = appearance.BackColor.IsEmpty ? SystemColors.Window : appearance.BackColor;
-            if (filter != null)
+            if (filter != null && (filter.GetPhasesToFilter(ref p) & DrawPhase.BeforeDrawBackColor) != 0)
             {
-                DrawPhase phases = filter.GetPhasesToFilter(ref p);
-                foreach (DrawPhase phase in new[] { DrawPhase.BeforeDrawBackColor, DrawPhase.BeforeDrawImageBackground })
-                {
-                    if ((phases & phase) == 0)
-                        continue;
-                    p.DrawPhase = phase;
-                    filter.DrawElement(phase, ref p);
-                }
+                p.DrawPhase = DrawPhase.BeforeDrawBackColor;
+                filter.DrawElement(DrawPhase.BeforeDrawBackColor, ref p);
             }
             return p.AppearanceData.BackColor;
         }
