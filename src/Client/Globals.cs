@@ -1950,9 +1950,9 @@ namespace ZvitClientInterface.Client
         {
             get
             {
-                string d, u;
-                if (Utils.GetDomainUserLoginPair(_ProxyLogin, out d, out u))
-                    return u;
+                string login, domain;
+                if (Utils.GetDomainUserLoginPair(_ProxyLogin, out login, out domain))
+                    return domain;
 
                 return null;
             }
