@@ -100,7 +100,7 @@ namespace ZvitClientInterface
 
         private void FormNewPatchesList_FormClosing(object sender, FormClosingEventArgs e)
         {
-            //#14610. Never close it!
+            //Never close it!
 
             e.Cancel = true;
             // Closing is always cancelled and the form hidden, so the same instance can be shown
