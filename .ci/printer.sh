@@ -9,7 +9,7 @@ if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ] || !
     apt-get install -y -qq cups printer-driver-cups-pdf poppler-utils chromium >/dev/null
 fi
 # Asked of the scheduler itself: a stopped session can leave a dead (zombie) cupsd that pgrep still finds
-lpstat -r 2>/dev/null | grep -q "is running" || cupsd
-for i in $(seq 50); do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 0.2; done
+LC_ALL=C lpstat -r 2>/dev/null | grep -q "is running" || cupsd
+for i in $(seq 50); do LC_ALL=C lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 0.2; done
 lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null
 lpadmin -d PDF
