@@ -66,6 +66,9 @@ namespace ZvitClientInterface.Tests
             {
                 Assert.True(LdapKerberosClient.TryConnectLDAP("zvit.test", 10636, new NetworkCredential("tester", "Tester-1", "zvit.test"), 1));
                 Assert.False(LdapKerberosClient.TryConnectLDAP("zvit.test", 10389, new NetworkCredential("tester", "wrong", "zvit.test"), 0));
+                // With no time for Kerberos, the NTLM fallback binds over LDAPS as configured.
+                TestEnv.Server.SetSetting("KerberosTimeout", 0);
+                Assert.True(LdapKerberosClient.TryConnectLDAP("zvit.test", 10636, new NetworkCredential("tester", "Tester-1", "zvit.test"), 1));
             });
         }
 

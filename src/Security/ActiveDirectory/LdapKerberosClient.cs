@@ -46,9 +46,8 @@ namespace ZvitClientInterface.Security.ActiveDirectory
             if (kerberosFailed)
             {
                 DMF.Config.Logger.LogTrace("", "Kerberos connection failed for user: " + credential.UserName + ". Attempting NTLM authentication...");
-                // The NTLM attempt gets only server and port, so connType and its LDAPS options
-                // are not applied.
-                if (TryConnectNTLM(new LdapDirectoryIdentifier(server, ldapPort), credential))
+                // The NTLM attempt keeps connType, so LDAPS binds over the checked secure channel too.
+                if (TryConnectNTLM(new LdapDirectoryIdentifier(server, ldapPort), credential, server, connType))
                     DMF.Config.Logger.LogTrace("", "LDAP NTLM authentication succeeded for user: " + credential.UserName + ".");
                 else
                 {
@@ -87,7 +86,7 @@ namespace ZvitClientInterface.Security.ActiveDirectory
             return connection;
         }
 
-        private static bool TryConnectNTLM(LdapDirectoryIdentifier identifier, NetworkCredential credential)
+        private static bool TryConnectNTLM(LdapDirectoryIdentifier identifier, NetworkCredential credential, string server, Int16 connType)
         {
             using (var connection = new LdapConnection(identifier))
             {
@@ -98,6 +97,15 @@ namespace ZvitClientInterface.Security.ActiveDirectory
                     // Fixed at 5 s, independent of the configured Kerberos timeout.
                     connection.Timeout = new TimeSpan(0, 0, 5);
                     connection.Credential = credential;
+                    if (connType == 1)
+                    {
+                        connection.SessionOptions.SecureSocketLayer = true;
+                        connection.SessionOptions.VerifyServerCertificate = delegate (LdapConnection ldapConn, X509Certificate cert)
+                        {
+                            string failureMessage;
+                            return AdConnectionValidator.ValidateLdapsCertificate(cert, server, out failureMessage);
+                        };
+                    }
                     connection.Bind();
                 }
                 catch (Exception exc)
