@@ -74,9 +74,9 @@ namespace ZvitClientInterface
             var formInfo = ObjHelper.GetReps.GetPacketDPAFormList(FormCode, PerDate, 0, false, false, subSys);
             // With no packets for the period and no parent-forms table, there is nothing to
             // choose, so the method returns true without UI. The card is 0 and the form is
-            // MainForm, or 0 when formInfo is null. A null packets table does not take this
-            // branch.
-            if (dt != null && dt.Rows.Count == 0 && (formInfo == null || formInfo.ParentFormsTable == null))
+            // MainForm, or 0 when formInfo is null. A null packets table takes this branch only
+            // when form info came back.
+            if ((dt == null ? formInfo != null : dt.Rows.Count == 0) && (formInfo == null || formInfo.ParentFormsTable == null))
             {
                 isOK = true;
                 CardCodeParent = 0;
