@@ -174,10 +174,9 @@ namespace ZvitClientInterface.KzForm
                     period = 9;
                     break;
             }
-            // PerDate is rebuilt as the first day of the derived month only outside Month mode.
-            // uceYear must then hold a numeric year, or Convert.ToInt32 throws.
-            if (DkuFormsPT != DkuFrmPeriodType.Month)
-                PerDate = new DateTime(Convert.ToInt32(uceYear.Text), period, 1);
+            // PerDate is rebuilt as the first day of the derived month. uceYear must hold a
+            // numeric year, or Convert.ToInt32 throws.
+            PerDate = new DateTime(Convert.ToInt32(uceYear.Text), period, 1);
             DataTable dtBF = null;
 
             List<string> charCodes = new List<string>();

@@ -226,6 +226,11 @@ namespace ZvitClientInterface.Tests
                 string dir = TestEnv.TempDir("budget"), shown = null;
                 TestEnv.Answer<FormExpBudget>(f =>
                 {
+                    // The user picks February, and then March again: the period goes with the choice.
+                    var period = Field<ComboBox>(f, "ucePeriod");
+                    period.SelectedIndex = 1;
+                    Assert.Empty(Field<UltraGrid>(f, "UGrid").Rows);
+                    period.SelectedIndex = 2;
                     Field<UltraGrid>(f, "UGrid").Rows[0].Cells["CHK"].Value = 1;
                     foreach (var (box, text) in new[] { ("utxtCodeRegionDKU", "01"), ("txtCodeDistrict", "02"), ("utxtCodeDistrictDKU", "03"), ("txtCodeRoz", "12345") })
                         Field<Control>(f, box).Text = text;
