@@ -761,7 +761,7 @@ namespace ZvitClientInterface.Backup
 
     /// <summary>
     /// Restores the chosen firms from an archive whose entries are "tree", "schema" and "data", in
-    /// that order. Triggers are off for the whole run and are turned back on in the finally block.
+    /// that order. Triggers are off while the archive is read and are turned back on in the finally block.
     /// </summary>
     public void Restore(string fileName, BakFirms firms, RestoreMode restMode, OnProgressHandler progress, SetSecProgressTextHandler SetSecProgrText, bool showMsgBox, out bool ZRPExists)
     {
@@ -781,7 +781,6 @@ namespace ZvitClientInterface.Backup
         BakFirms bakFirms;
         IBackup backupIntf = (IBackup)DMF.Config.DMFEnvironment.CurrEnvironment.Provider.GetObject(typeof(IBackup));
         IOrg orgIntf = (IOrg)DMF.Config.DMFEnvironment.CurrEnvironment.Provider.GetObject(typeof(IOrg));
-        backupIntf.SetTriggersActiveState(false);
         INakl nakIntf = (INakl)DMF.Config.DMFEnvironment.CurrEnvironment.Provider.GetObject(typeof(INakl));
         IUpgFromPrev updIntf = (IUpgFromPrev)DMF.Config.DMFEnvironment.CurrEnvironment.Provider.GetObject(typeof(IUpgFromPrev));
         IBlockResource blockResIntf = (IBlockResource)DMF.Config.DMFEnvironment.CurrEnvironment.Provider.GetObject(typeof(IBlockResource));
@@ -811,6 +810,7 @@ namespace ZvitClientInterface.Backup
 
         InfoHdr.Version = iPrefInfoHdrVersion;
 
+        backupIntf.SetTriggersActiveState(false);
         ZipReader rdr = null;
         try
         {
