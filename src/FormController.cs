@@ -101,7 +101,8 @@ namespace ZvitClientInterface
 
                 writer.WriteStartElement(FV_WINSTATE);
                 // Stored as the enum name, for example "Maximized", and read back with Enum.Parse.
-                writer.WriteValue(_Form.WindowState.ToString());
+                // A minimized form is stored as Normal, so it opens where the user can reach it.
+                writer.WriteValue((_Form.WindowState == FormWindowState.Minimized ? FormWindowState.Normal : _Form.WindowState).ToString());
                 writer.WriteEndElement();
 
                 writer.WriteEndElement();
