@@ -213,11 +213,12 @@ namespace ZvitClientInterface
             {
                 if (grid.Selected.Cells != null && grid.Selected.Cells.Count > 0)
                 {
-                    foreach (UltraGridCell cell in grid.Selected.Cells)
+                    // Several selected cells of one row give the row once.
+                    foreach (UltraGridRow row in grid.Selected.Cells.Cast<UltraGridCell>().Select(c => c.Row).Distinct())
                     {
-                        if (cell.Row != null && cell.Row.IsDataRow)
+                        if (row != null && row.IsDataRow)
                         {
-                            if (!proc(cell.Row, userData))
+                            if (!proc(row, userData))
                             {
                                 break;
                             }

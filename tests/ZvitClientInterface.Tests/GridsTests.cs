@@ -416,6 +416,12 @@ namespace ZvitClientInterface.Tests
                     Assert.Equal(new[] { 2, 4 }, ids);
                     Assert.False(GridController.IsEmpty(g));
                     Assert.Equal(2, GridController.GetSelectedRows(g).Length);
+                    g.Selected.Rows.Clear();
+                    g.Rows[1].Cells["ID"].Selected = g.Rows[1].Cells["NAME"].Selected = g.Rows[2].Cells["NAME"].Selected = true;
+                    ids.Clear();
+                    gc.ForEachSelectedRow(r => { ids.Add((int)r.Cells["ID"].Value); return true; });
+                    Assert.Equal(new[] { 2, 3 }, ids.OrderBy(i => i));
+                    g.Selected.Cells.Clear();
                     GridController.SetSelectedRow(g, g.Rows[2]);
                     Assert.Same(g.Rows[2], GridController.GetSelectedRows(g).Single());
                     Assert.Same(g.Rows[2], g.ActiveRow);
