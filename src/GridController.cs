@@ -2351,18 +2351,22 @@ namespace ZvitClientInterface
                                 // 
                                 Color back = Globals.InteropMode == PrgInteropMode.MachineToMachine ?
                                     Color.FromArgb(51, 153, 255) : Color.Yellow;
-                                findCellBackColor = findCell.Appearance.BackColor;
-                                findCellForeColor = findCell.Appearance.ForeColor;
-                                findCell.Appearance.BackColor = back;
-                                findCell.Appearance.ForeColor = Color.Black;
-                                findCellABackColor = findCell.ActiveAppearance.BackColor;
-                                findCellAForeColor = findCell.ActiveAppearance.ForeColor;
-                                findCell.ActiveAppearance.BackColor = back;
-                                findCell.ActiveAppearance.ForeColor = Color.Black;
-                                findCellSBackColor = findCell.SelectedAppearance.BackColor;
-                                findCellSForeColor = findCell.SelectedAppearance.ForeColor;
-                                findCell.SelectedAppearance.BackColor = back;
-                                findCell.SelectedAppearance.ForeColor = Color.Black;
+                                // The search may run on a worker thread; the grid is changed in the UI thread.
+                                Utils.RunInMainThread(() =>
+                                {
+                                    findCellBackColor = findCell.Appearance.BackColor;
+                                    findCellForeColor = findCell.Appearance.ForeColor;
+                                    findCell.Appearance.BackColor = back;
+                                    findCell.Appearance.ForeColor = Color.Black;
+                                    findCellABackColor = findCell.ActiveAppearance.BackColor;
+                                    findCellAForeColor = findCell.ActiveAppearance.ForeColor;
+                                    findCell.ActiveAppearance.BackColor = back;
+                                    findCell.ActiveAppearance.ForeColor = Color.Black;
+                                    findCellSBackColor = findCell.SelectedAppearance.BackColor;
+                                    findCellSForeColor = findCell.SelectedAppearance.ForeColor;
+                                    findCell.SelectedAppearance.BackColor = back;
+                                    findCell.SelectedAppearance.ForeColor = Color.Black;
+                                });
                                 resCol = col;
                                 return true;
                             }
