@@ -1547,7 +1547,7 @@ namespace ZvitClientInterface
             }
             catch (UnauthorizedAccessException)
             {
-                System.Diagnostics.Process.GetCurrentProcess().Kill();
+                MsgBox.Show(Properties.Resource.UserHasNoWriteAccess, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         public void LoadView()

@@ -128,6 +128,13 @@ namespace ZvitClientInterface.Tests
                     Assert.Equal(4, Names(g).Length);
                     gc.DeleteFromLocalStorage();
                     Assert.Empty(Directory.GetFiles(Globals.GetGridLocalPath(), "*_1.xml"));
+                    // A settings file that can't be written is reported, and the program goes on.
+                    string file = Field<string>(gc, "_SettingsFileName"), shown = null;
+                    Directory.CreateDirectory(file);
+                    TestEnv.Answer<MsgBox>(m => { shown = MsgText(m); m.DialogResult = DialogResult.OK; });
+                    gc.SaveView();
+                    Directory.Delete(file);
+                    Assert.Equal("Користувач не має прав на запис.", shown);
                 }
             });
         }
