@@ -234,7 +234,7 @@ namespace ZvitClientInterface
         }
 
         /// <summary>
-        /// Numbers the data rows of the whole grid in tree order with one shared index. Only rows
+        /// Numbers the rows of the whole grid in tree order with one shared index. Only data rows
         /// with index from "from" up to but excluding from + count are shown.
         /// </summary>
         private void ShowCurRowsToExport(UltraGrid grid, int from, int count)
@@ -250,7 +250,12 @@ namespace ZvitClientInterface
         private void ShowCurRowsToExportRecursive(UltraGridRow row, ref int index, int from, int to)
         {
             if (row == null) return;
-            // Group-by rows take no index; their visibility is decided below from their children.
+            // Group-by rows take an index too, as CountVisibleRows counts them; their visibility
+            // is decided below from their children.
+            if (row.IsGroupByRow && !row.Hidden)
+            {
+                index++;
+            }
             if (!row.IsGroupByRow && !row.Hidden)
             {
                 if (index >= from && index < to)
@@ -374,22 +379,29 @@ namespace ZvitClientInterface
         }
 
         /// <summary>
-        /// Unhides top-level rows and the first child band of group-by rows. Rows deeper in the
-        /// tree keep their Hidden state.
+        /// Unhides the rows at every level of the tree, group-by rows and child bands included.
         /// </summary>
         private void VisibleAllRows(UltraGrid grid)
         {
             foreach (UltraGridRow row in grid.Rows)
             {
-                if (row.IsGroupByRow)
+                VisibleAllRows(row);
+            }
+        }
+
+        private void VisibleAllRows(UltraGridRow row)
+        {
+            if (row.ChildBands != null)
+            {
+                foreach (UltraGridChildBand band in row.ChildBands)
                 {
-                    foreach (UltraGridRow childRow in row.ChildBands[0].Rows)
+                    foreach (UltraGridRow childRow in band.Rows)
                     {
-                        childRow.Hidden = false;
+                        VisibleAllRows(childRow);
                     }
                 }
-                row.Hidden = false;
             }
+            row.Hidden = false;
         }
 
         private void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -601,7 +613,7 @@ namespace ZvitClientInterface
             if (handler != null)
             {
                 // Wraps the converter. When it reports handled, the cell just written in the
-                // selected worksheet is overwritten with the converted value; otherwise the
+                // current worksheet is overwritten with the converted value; otherwise the
                 // exported value stays.
                 ExportHandler += (sender, args) =>
                 {
@@ -609,7 +621,7 @@ namespace ZvitClientInterface
                     Object value = handler(args.GridColumn.Key, args.Value, out handled);
                     if (handled)
                     {
-                        args.Workbook.WindowOptions.SelectedWorksheet.Rows[args.CurrentRowIndex].Cells[args.CurrentColumnIndex].Value = value;
+                        args.CurrentWorksheet.Rows[args.CurrentRowIndex].Cells[args.CurrentColumnIndex].Value = value;
                     }
                 };
             }

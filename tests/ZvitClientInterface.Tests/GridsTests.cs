@@ -905,16 +905,27 @@ namespace ZvitClientInterface.Tests
         {
             TestEnv.Run(() =>
             {
-                DataTable t = new DataTable();
+                // Grouped by G, with a child row under the last row; the converted values go to their own sheet.
+                DataSet ds = new DataSet();
+                DataTable t = ds.Tables.Add("T"), c = ds.Tables.Add("C");
                 t.Columns.Add("N", typeof(int));
+                t.Columns.Add("G", typeof(int));
                 for (int i = 0; i < 65600; i++)
-                    t.Rows.Add(i);
+                    t.Rows.Add(i, i < 65530 ? 0 : 1);
+                c.Columns.Add("P", typeof(int));
+                c.Columns.Add("NOTE");
+                c.Rows.Add(65599, "Дочірній");
+                ds.Relations.Add("TC", t.Columns["N"], c.Columns["P"]);
                 using (Shown(t, out UltraGrid g))
                 {
-                    var sheets = Export(() => new ExportUltraGridToExcel(g, false).Export(), Path.Combine(TestEnv.TempDir("grids-big"), "big.xls"), out string msg);
+                    g.DisplayLayout.Bands[0].SortedColumns.Add(g.DisplayLayout.Bands[0].Columns["G"], false, true);
+                    ExportCellValueConvertHandler mark = (string col, object v, out bool replace) => { replace = col == "N"; return "≈" + v; };
+                    var sheets = Export(() => new ExportUltraGridToExcel(g, false).Export(mark), Path.Combine(TestEnv.TempDir("grids-big"), "big.xls"), out string msg);
                     Assert.Contains("декілька аркушів", msg);
-                    Assert.Equal(new[] { 65536, 66 }, sheets.Select(sh => sh.Length));
-                    Assert.Equal(new[] { "Sheet1|65534", "Sheet2|N", "Sheet2|65535", "Sheet2|65599" }, new[] { sheets[0][65535][0], sheets[1][0][0], sheets[1][1][0], sheets[1][65][0] });
+                    Assert.Equal(new[] { 65536, 71 }, sheets.Select(sh => sh.Length));
+                    Assert.Equal(new[] { "Sheet1|≈65532", "Sheet2|N", "Sheet2|≈65533", "Sheet2|≈65599", "Sheet2|Дочірній" },
+                        new[] { sheets[0][65535][0], sheets[1][0][0], sheets[1][2][0], sheets[1][68][0], sheets[1][70].Last() });
+                    Assert.False(((UltraGridGroupByRow)g.Rows[1]).Rows.Last().ChildBands[0].Rows[0].Hidden);
                 }
             });
         }

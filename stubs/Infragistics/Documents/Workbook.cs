@@ -85,8 +85,6 @@ namespace Infragistics.Documents.Excel
         {
             Worksheet sheet = new Worksheet(_Workbook, name);
             _Sheets.Add(sheet);
-            if (_Workbook.WindowOptions.SelectedWorksheet == null)
-                _Workbook.WindowOptions.SelectedWorksheet = sheet;
             return sheet;
         }
 
@@ -101,11 +99,6 @@ namespace Infragistics.Documents.Excel
         }
     }
 
-    public class WindowOptions
-    {
-        public Worksheet SelectedWorksheet { get; set; }
-    }
-
     public class Workbook
     {
         public Workbook()
@@ -115,7 +108,6 @@ namespace Infragistics.Documents.Excel
 
         private WorkbookFormat CurrentFormat { get; set; }
         public WorksheetCollection Worksheets { get; }
-        public WindowOptions WindowOptions { get; } = new WindowOptions();
 
         public void SetCurrentFormat(WorkbookFormat format)
         {

@@ -21,18 +21,18 @@ namespace Infragistics.Win.UltraWinGrid.ExcelExport
 
     public class CellExportedEventArgs : EventArgs
     {
-        internal CellExportedEventArgs(UltraGridColumn column, object value, Workbook workbook, int row, int col)
+        internal CellExportedEventArgs(UltraGridColumn column, object value, Worksheet worksheet, int row, int col)
         {
             GridColumn = column;
             Value = value;
-            Workbook = workbook;
+            CurrentWorksheet = worksheet;
             CurrentRowIndex = row;
             CurrentColumnIndex = col;
         }
 
         public UltraGridColumn GridColumn { get; }
         public object Value { get; }
-        public Workbook Workbook { get; }
+        public Worksheet CurrentWorksheet { get; }
         public int CurrentRowIndex { get; }
         public int CurrentColumnIndex { get; }
     }
@@ -70,7 +70,6 @@ namespace Infragistics.Win.UltraWinGrid.ExcelExport
             grid.UpdateData();
             _Sheet = worksheet;
             _Row = 0;
-            worksheet.Workbook.WindowOptions.SelectedWorksheet = worksheet;
             WriteHeader(grid.DisplayLayout.Bands[0], 0);
             WriteRows(grid.Rows, 0);
         }
@@ -120,7 +119,7 @@ namespace Infragistics.Win.UltraWinGrid.ExcelExport
                     if (col.ValueList != null && !(value is DBNull) && value != null)
                         value = cell.Text;
                     _Sheet.Rows[_Row].Cells[c].Value = value is DBNull ? null : value;
-                    CellExported?.Invoke(this, new CellExportedEventArgs(col, value, _Sheet.Workbook, _Row, c));
+                    CellExported?.Invoke(this, new CellExportedEventArgs(col, value, _Sheet, _Row, c));
                     c++;
                 }
                 _Row++;

@@ -148,6 +148,14 @@ namespace Infragistics.Win.UltraWinGrid
             });
         }
 
+        /// <summary>The one child band of a group-by row: the rows of its group.</summary>
+        internal UltraGridChildBand(UltraGridRow parent, RowsCollection rows)
+        {
+            Band = rows.Band;
+            ParentRow = parent;
+            Rows = rows;
+        }
+
         public UltraGridBand Band { get; }
         public UltraGridRow ParentRow { get; }
         public RowsCollection Rows { get; }
@@ -221,6 +229,8 @@ namespace Infragistics.Win.UltraWinGrid
                     if (list.Count > 0)
                         _ChildBands = new ChildBandsCollection(list);
                 }
+                else if (_ChildBands == null && IsGroupByRow)
+                    _ChildBands = new ChildBandsCollection(new List<UltraGridChildBand> { new UltraGridChildBand(this, ((UltraGridGroupByRow)this).Rows) });
                 return _ChildBands;
             }
         }
