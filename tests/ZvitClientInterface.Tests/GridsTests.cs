@@ -382,6 +382,7 @@ namespace ZvitClientInterface.Tests
                     Assert.True(b.Columns["DT"].Hidden);
                     TestEnv.Answer<FormGridController>(f =>
                     {
+                        Paint(Field<UltraGrid>(f, "UGController"));
                         Tool(f, "ButtonToolDefault");
                         Paint(Field<UltraGrid>(f, "UGController"));
                         Tool(f, "ButtonToolSave");
